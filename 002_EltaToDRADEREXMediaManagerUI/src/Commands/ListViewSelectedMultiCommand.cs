@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Input;
+using EltaTo.Media.Generic;
+using System.Windows.Controls;
+using System.Windows;
+using EltaTo.Artists;
+
+namespace EltaTo.DRADEREX.MediaManager.UI.Commands
+{
+    /// <summary>
+    /// A command to be used with a ListView
+    /// </summary>
+    public class ListViewSelectedMultiCommand<T> : ICommand
+    {
+        public delegate void ExecutedParamEventHandler(System.Windows.Controls.ListView sender, object parameter, List<T> items, List<Guid> guids);
+        public ExecutedParamEventHandler DoExecute
+        {
+            get
+            {
+                return this._execute;
+            }
+            set
+            {
+                this._execute = value;
+            }
+        }
+        protected ExecutedParamEventHandler _execute;
+
+        protected EventHandler _canExecuteChanged;
+
+
+        protected object _eventLocker = new object();
+
+
+
+        private ListView _lv;
+        public ListViewSelectedMultiCommand(ListView lv)
+        {
+            _lv = lv;
+            this._lv.SelectionChanged += (sender, e) => this.NotifyCanExecuteChanged(sender, e);
+        }
+        public event EventHandler CanExecuteChanged
+        {
+            add
+            {
+                lock (this._eventLocker)
+                {
+                    this._canExecuteChanged += value;
+                }
+            }
+            remove
+            {
+                lock (this._eventLocker)
+                {
+                    if (value == null)
+                    {
+                        this._canExecuteChanged = null;
+                    }
+                    else
+                    {
+                        this._canExecuteChanged -= value;
+                    }
+                }
+            }
+        }
+
+        protected void NotifyCanExecuteChanged(object sender, EventArgs e)
+        {
+            EventHandler temp;
+            lock (this._eventLocker)
+            {
+                temp = this._canExecuteChanged;
+            }
+
+            if (temp != null)
+            {
+                temp(sender, e);
+            }
+        }
+
+
+        bool ICommand.CanExecute(object sender)
+        {
+            if (this._lv == null) return false;
+            if (this._lv.SelectedItems == null || this._lv.SelectedItems.Count <= 0) return false;
+            if (this._lv.SelectedItem.GetType() != typeof(T)) return false;
+            return true;
+        }
+
+        void ICommand.Execute(object param)
+        {
+            if (this._execute == null) return;
+            if (this._lv == null) return;
+            if (this._lv.SelectedItem.GetType() != typeof(T)) return;
+
+
+            List<T> items = new List<T>();
+            List<Guid> guids = new List<Guid>();
+
+            foreach (object item in this._lv.SelectedItems)
+            {
+                if (item.GetType() != typeof(T)) continue;
+                items.Add((T)item);
+                guids.Add(((MediaItem)item).Guid);
+            }
+
+            this._execute(this._lv, param, items, guids);
+        }
+    }
+}

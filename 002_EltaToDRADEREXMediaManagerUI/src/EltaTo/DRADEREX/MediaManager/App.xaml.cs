@@ -1,0 +1,11 @@
+using ElderaWPFTools;
+
+namespace EltaTo.DRADEREX.MediaManager
+{
+    /// <summary>
+    /// App.xaml 的互動邏輯
+    /// </summary>
+    public partial class App : System.Windows.Application
+    {
+    }
+}

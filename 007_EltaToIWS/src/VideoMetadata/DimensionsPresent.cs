@@ -1,0 +1,9 @@
+namespace EltaTo.IWS.VideoMetadata
+{
+   public enum DimensionsPresent
+   {
+      Two,
+      Three,
+      TwoAndThree
+   }
+}
