@@ -507,6 +507,12 @@ namespace Alvotor.Utilities.Extensions {
 		}
 
 		/// <summary>
+		/// The attribute as an int; 0 when it is missing or not a number.
+		/// </summary>
+		public static int GetAttribute_AsInt(this XmlElement element, string name) {
+			return GetAttribute_AsInt(element, name, 0);
+		}
+		/// <summary>
 		/// int.Parse throws on empty text from a missing attribute, on non-numeric text, and on
 		/// values outside the int range. The catch turns every such exception into defaultValue.
 		/// For example, 2147483648 overflows and 12abc is not a number, so both yield the default.

@@ -41,5 +41,7 @@ namespace Alvotor.Sockets.TCP.HTTP {
 		HTTP1_0,
 		/// <summary>Protocol identified as "HTTP/1.1".</summary>
 		HTTP1_1,
+		/// <summary>No version given.</summary>
+		Undefined,
 	}
 }

@@ -1,0 +1,7 @@
+namespace Alvotor.Utilities.Cloning
+{
+    public interface IDeepCloneable<T>
+    {
+        T DeepClone();
+    }
+}
