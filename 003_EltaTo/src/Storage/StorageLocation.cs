@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Runtime.Serialization;
 
 using Alvotor.Utilities;
 using Alvotor.Utilities.Extensions;
@@ -122,6 +124,65 @@ namespace EltaTo.Storage
             MediaKind kind)
         {
             return (Enum.GetName(typeof(MediaKind), kind));
+        }
+    }
+    #endregion
+
+    #region StorageLocation
+    /// <summary>
+    /// A place where the server stores media: a drive folder, a share or an HTTP root.
+    /// </summary>
+    [DataContract(Name = "StorageLocation", Namespace = "http://www.alvotor.com/draderex/2012")]
+    public class StorageLocation
+    {
+        [DataMember]
+        public Guid Guid { get; set; } = Guid.NewGuid();
+        [DataMember]
+        public LocationKind Kind { get; set; } = LocationKind.Drive;
+        [DataMember]
+        public string Root { get; set; } = "";
+        [DataMember]
+        public bool Enabled { get; set; } = true;
+        [DataMember]
+        public bool Removable { get; set; }
+        [DataMember]
+        public bool WriteAudio { get; set; } = true;
+        [DataMember]
+        public bool WriteImage { get; set; } = true;
+        [DataMember]
+        public bool WriteVideo { get; set; } = true;
+        [DataMember]
+        public string Description { get; set; } = "";
+        [DataMember]
+        public string LastKnownError { get; set; } = "";
+
+        public string GetRoot()
+        {
+            return Root;
+        }
+
+        /// <summary>
+        /// A location is valid when it has an identity, a known kind and a root.
+        /// </summary>
+        public bool IsValid()
+        {
+            return Guid != Guid.Empty && Kind != LocationKind.Unknown && !string.IsNullOrEmpty(Root);
+        }
+
+        /// <summary>
+        /// The root folder, ending in a directory separator so that relative paths append to it.
+        /// </summary>
+        public DirectoryInfo Directory()
+        {
+            string root = Root;
+            if (!root.EndsWith(Path.DirectorySeparatorChar.ToString()) && !root.EndsWith("/"))
+                root += Path.DirectorySeparatorChar;
+            return new DirectoryInfo(root);
+        }
+
+        public StorageLocation DeepClone()
+        {
+            return (StorageLocation)MemberwiseClone();
         }
     }
     #endregion

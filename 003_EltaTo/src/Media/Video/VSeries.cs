@@ -7,6 +7,7 @@ using System.Xml.Serialization;
 using System.Runtime.Serialization;
 using Alvotor.Utilities.Cloning;
 using Alvotor.Utilities.Extensions;
+using EltaTo.Media.Generic;
 using PC = EltaTo.Media.Properties.Resources;
 
 #endregion

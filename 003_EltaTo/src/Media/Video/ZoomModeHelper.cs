@@ -1,5 +1,6 @@
 using System;
 using Alvotor.Utilities.Extensions;
+using EltaTo.Media.Generic;
 
 namespace EltaTo.Media.Video
 {
