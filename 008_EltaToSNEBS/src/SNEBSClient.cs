@@ -535,7 +535,7 @@ namespace EltaTo.SNEBS
         {
             if(source == null) return false;
             if(!source.IsValid()) return false;
-            if(source.MsgSeqNo == 0) return false;
+            if(source.MsgSeqNo <= 0) return false;
 
             if(!_previousMessages.ContainsKey(source.Key)) _previousMessages.Add(source.Key, new List<int>());
             var list = _previousMessages[source.Key];
@@ -624,7 +624,7 @@ namespace EltaTo.SNEBS
                 if(msg.URI.Equals("SNEBSPING", StringComparison.OrdinalIgnoreCase)) 
                 {
                     var destination = msg.Destination.ToUpper();
-                    if(destination == _mydnsrecord.SwSerialNo
+                    if(_mydnsrecord.IsSwSerialNoSameAs(destination)
                     || destination == _mydnsrecord.IPAddress)
                         SendUpdate(DELAY_ONPING);                                               
                     return; 

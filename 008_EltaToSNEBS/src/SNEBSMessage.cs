@@ -373,6 +373,7 @@ namespace EltaTo.SNEBS
             uri = lineText.SafeSubstring(pos + 1, pos2 - (pos + 1), "").Trim();
 
             SNEBSPeer peer = new SNEBSPeer();
+            string destination = "";
 
             //
             // Process remaining lines
@@ -384,7 +385,7 @@ namespace EltaTo.SNEBS
                 //
                 string tag_mod;
 
-                string[] parts = Regex.Split(textLines[i].Trim(), ":");
+                string[] parts = textLines[i].Trim().Split(new[] { ':' }, 2);
                 if (parts.Length == 2)
                 {
                     tag_mod = parts[0].Trim().ToUpper();
@@ -393,6 +394,7 @@ namespace EltaTo.SNEBS
                     switch (tag_mod)
                     {
                         case "DESTINATION":
+                            destination = modifier;
                             break;
                         case "MSGSEQNO":
                             try
@@ -465,7 +467,7 @@ namespace EltaTo.SNEBS
                 }
             }
 
-            return (new SNEBSMessage(uri, peer, body, ""));
+            return (new SNEBSMessage(uri, peer, body, destination));
         }
 
         /// <summary>

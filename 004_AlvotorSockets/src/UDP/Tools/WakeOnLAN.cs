@@ -7,7 +7,7 @@ namespace Alvotor.Sockets.UDP.Tools
 {
   public static class WakeOnLAN
   {
-    public static void WakeUp(byte[] macAddress)
+    public static void WakeUp(byte[] macAddress, string address = "255.255.255.255", int port = 7)
     {
       if (macAddress == null)
         throw new ArgumentNullException("macAddress");
@@ -22,7 +22,7 @@ namespace Alvotor.Sockets.UDP.Tools
       for (int t = 1; t <= 16; t++)
         System.Buffer.BlockCopy(macAddress, 0, frame, (t * 6), 6);
       UdpClient udpRequest = new UdpClient();
-      udpRequest.Send(frame, frame.Length, "255.255.255.255", 7);
+      udpRequest.Send(frame, frame.Length, address, port);
     }
     public static void WakeUp(string macAddress)
     {

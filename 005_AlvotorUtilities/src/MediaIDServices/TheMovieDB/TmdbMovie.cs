@@ -55,8 +55,13 @@ namespace Alvotor.Utilities.MediaIDServices.TheMovieDB
             if (node != null) movie.Categories = TmdbCategory.ReadCategories(node);
             node = xmlNode.SelectSingleNode("studios");
             if (node != null) movie.Studios = TmdbStudio.ReadStudios(node);
-            foreach (XmlElement image in xmlNode.SelectNodes("images/image"))
-                movie.Images[image.GetAttribute("type") + "/" + image.GetAttribute("size")] = image.GetAttribute("url");
+            // Movie.getInfo lists <image type=".."/>; Movie.getImages wraps them in <poster>/<backdrop>. The first of a kind wins.
+            foreach (XmlElement image in xmlNode.SelectNodes("images/image | images/*/image"))
+            {
+                string key = (image.HasAttribute("type") ? image.GetAttribute("type") : image.ParentNode.Name) + "/" + image.GetAttribute("size");
+                if (!movie.Images.ContainsKey(key))
+                    movie.Images[key] = image.GetAttribute("url");
+            }
             return movie;
         }
 

@@ -73,6 +73,9 @@ namespace Alvotor.Utilities.MediaIDServices.TheMovieDB
 		/// </summary>
 		static string TMDB_API_KEY = "YOUR_TMDB_API_KEY";
 
+		/// <summary>Service root that every request path is added to</summary>
+		public static string ServiceRoot = "http://api.themoviedb.org/2.1/";
+
 		/// <summary>
 		/// Extracts the xml metadata from TMDB
 		/// </summary>
@@ -91,10 +94,10 @@ namespace Alvotor.Utilities.MediaIDServices.TheMovieDB
 				throw new ArgumentNullException("urlParameters");
 
 			//urlParameters[0] should ALWAYS contain the api key
-			string urlService = "http://api.themoviedb.org/2.1/" + string.Format(url, urlParameters.ToArray());
+			string urlService = ServiceRoot + string.Format(url, urlParameters.ToArray());
 			// The template's placeholders index the parameter list. With
 			// "Movie.getInfo/{2}/xml/{0}/{1}" and the list [key, "550", "en-US"], the path becomes
-			// Movie.getInfo/en-US/xml/key/550 after the fixed service root.
+			// Movie.getInfo/en-US/xml/key/550 after the service root.
 			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(urlService);
 			request = PrepRequest(request, connectTimeout, readTimeout);
 			// GetResponse throws a WebException on an HTTP error status or a timeout, so a failed
@@ -104,6 +107,9 @@ namespace Alvotor.Utilities.MediaIDServices.TheMovieDB
 			XmlDocument xmlDocument = new XmlDocument();
 			// Load throws an XmlException when the reply body is not well-formed XML.
 			xmlDocument.Load(response.GetResponseStream());
+			// Closing hands the connection back; left open, the third request to a host waits out
+			// its timeout for one of the two connections allowed per host.
+			response.Close();
 			return xmlDocument;
 		}
 
@@ -290,6 +296,7 @@ namespace Alvotor.Utilities.MediaIDServices.TheMovieDB
 			{
 				memStream.Write(buffer, 0, read);
 			}
+			response.Close();
 
 			//Rewind
 			memStream.Position = 0;

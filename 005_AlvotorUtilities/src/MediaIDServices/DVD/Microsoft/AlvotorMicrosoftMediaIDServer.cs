@@ -51,8 +51,8 @@ namespace Alvotor.Utilities.MediaIDServices.DVD.Microsoft
             return request;
         }
 
-        static string MICROSOFT_SERVER_XML = "windowsmedia.com";
-        static string MICROSOFT_SERVER_ART = "services.windowsmedia.com";
+        public static string MICROSOFT_SERVER_XML = "windowsmedia.com";
+        public static string MICROSOFT_SERVER_ART = "services.windowsmedia.com";
 
         static string CreateURL(string discID)
         {
@@ -86,6 +86,9 @@ namespace Alvotor.Utilities.MediaIDServices.DVD.Microsoft
             doc.XmlResolver = null;
 
             doc.Load(response.GetResponseStream());
+            // Closing hands the connection back; left open, a later lookup on the same host waits
+            // out its timeout for one of the two connections allowed per host.
+            response.Close();
             return doc;
         }
 
@@ -102,7 +105,11 @@ namespace Alvotor.Utilities.MediaIDServices.DVD.Microsoft
             request = PrepRequest(request, connectTimeout, readTimeout);
 
             HttpWebResponse response = request.GetResponse() as HttpWebResponse;
-            Image img = Image.FromStream(response.GetResponseStream());
+            // Read into memory (the image keeps reading its stream) so the response can be closed.
+            MemoryStream data = new MemoryStream();
+            response.GetResponseStream().CopyTo(data);
+            response.Close();
+            Image img = Image.FromStream(data);
 
             return img;
         }
