@@ -8,7 +8,7 @@ namespace Alvotor.Utilities.Extensions
         public static T TryParse<T>(this string value, T defaultValue, bool ignoreCase) where T : struct
         {
             T result;
-            if (!string.IsNullOrEmpty(value) && Enum.TryParse(value.Trim(), ignoreCase, out result))
+            if (!string.IsNullOrEmpty(value) && Enum.TryParse(value.Trim(), ignoreCase, out result) && Enum.IsDefined(typeof(T), result))
                 return result;
             return defaultValue;
         }

@@ -1184,7 +1184,7 @@ namespace Alvotor.Utilities.Extensions {
 
 	public static partial class XmlDOMExtensions {
 		/// <summary>
-		/// Formats the DateTime with the custom pattern yyyy/MM/dd hh:mm:ss.fff, which has three
+		/// Formats the DateTime with the custom pattern yyyy/MM/dd HH:mm:ss.fff, which has three
 		/// fractional-second digits. Ticks finer than a millisecond and the DateTimeKind are not
 		/// written. In a custom pattern the slash and colon are replaced by the current culture's
 		/// date and time separators.
@@ -1196,7 +1196,7 @@ namespace Alvotor.Utilities.Extensions {
 			if (string.IsNullOrEmpty(name)) {
 				throw new ArgumentNullException("name");
 			}
-			element.SetAttribute(name, value.ToString("yyyy/MM/dd hh:mm:ss.fff"));
+			element.SetAttribute(name, value.ToString("yyyy/MM/dd HH:mm:ss.fff"));
 		}
 		/// <summary>
 		/// Namespace form of the date writer. It uses the identical pattern, which the readers
@@ -1212,7 +1212,7 @@ namespace Alvotor.Utilities.Extensions {
 			if (string.IsNullOrEmpty(namespaceURI)) {
 				throw new ArgumentNullException("namespaceURI");
 			}
-			return element.SetAttribute(localName, namespaceURI, value.ToString("yyyy/MM/dd hh:mm:ss.fff"));
+			return element.SetAttribute(localName, namespaceURI, value.ToString("yyyy/MM/dd HH:mm:ss.fff"));
 		}
 
 		/// <summary>
@@ -1229,7 +1229,7 @@ namespace Alvotor.Utilities.Extensions {
 				throw new ArgumentNullException("name");
 			}
 			try {
-				var value = DateTime.ParseExact(element.GetAttribute(name), "yyyy/MM/dd hh:mm:ss.fff", null);
+				var value = DateTime.ParseExact(element.GetAttribute(name), "yyyy/MM/dd HH:mm:ss.fff", null);
 				return value;
 			} catch {
 				return defaultValue;
@@ -1249,7 +1249,7 @@ namespace Alvotor.Utilities.Extensions {
 				throw new ArgumentNullException("namespaceURI");
 			}
 			try {
-				var value = DateTime.ParseExact(element.GetAttribute(localName, namespaceURI), "yyyy/MM/dd hh:mm:ss.fff", null);
+				var value = DateTime.ParseExact(element.GetAttribute(localName, namespaceURI), "yyyy/MM/dd HH:mm:ss.fff", null);
 				return value;
 			} catch {
 				return defaultValue;
@@ -1268,7 +1268,7 @@ namespace Alvotor.Utilities.Extensions {
 			}
 			var tmpElement = element.OwnerDocument.CreateElement(name);
 			_ = element.AppendChild(tmpElement);
-			tmpElement.InnerText = value.ToString("yyyy/MM/dd hh:mm:ss.fff");
+			tmpElement.InnerText = value.ToString("yyyy/MM/dd HH:mm:ss.fff");
 			if (!string.IsNullOrWhiteSpace(userhelp)) {
 				tmpElement.SetAttribute("userhelp", userhelp);
 			}
@@ -1290,7 +1290,7 @@ namespace Alvotor.Utilities.Extensions {
 			}
 			var tmpElement = element.OwnerDocument.CreateElement(localName, namespaceURI);
 			_ = element.AppendChild(tmpElement);
-			tmpElement.InnerText = value.ToString("yyyy/MM/dd hh:mm:ss.fff");
+			tmpElement.InnerText = value.ToString("yyyy/MM/dd HH:mm:ss.fff");
 			if (!string.IsNullOrWhiteSpace(userhelp)) {
 				tmpElement.SetAttribute("userhelp", userhelp);
 			}
@@ -1311,7 +1311,7 @@ namespace Alvotor.Utilities.Extensions {
 				throw new ArgumentNullException("name");
 			}
 			var child = element[name];
-			return (child == null ? defaultValue : DateTime.TryParseExact(child.InnerText, "yyyy/MM/dd hh:mm:ss.fff", null, System.Globalization.DateTimeStyles.None, out var result) ? result : defaultValue);
+			return (child == null ? defaultValue : DateTime.TryParseExact(child.InnerText, "yyyy/MM/dd HH:mm:ss.fff", null, System.Globalization.DateTimeStyles.None, out var result) ? result : defaultValue);
 		}
 		/// <summary>
 		/// Date child reader that also returns the child found, or null.
@@ -1324,7 +1324,7 @@ namespace Alvotor.Utilities.Extensions {
 				throw new ArgumentNullException("name");
 			}
 			child = element[name];
-			return (child == null ? defaultValue : DateTime.TryParseExact(child.InnerText, "yyyy/MM/dd hh:mm:ss.fff", null, System.Globalization.DateTimeStyles.None, out var result) ? result : defaultValue);
+			return (child == null ? defaultValue : DateTime.TryParseExact(child.InnerText, "yyyy/MM/dd HH:mm:ss.fff", null, System.Globalization.DateTimeStyles.None, out var result) ? result : defaultValue);
 		}
 		/// <summary>
 		/// Namespaced date child reader with the same exact-pattern rule.
@@ -1340,7 +1340,7 @@ namespace Alvotor.Utilities.Extensions {
 				throw new ArgumentNullException("namespaceURI");
 			}
 			var child = element[localName, namespaceURI];
-			return (child == null ? defaultValue : DateTime.TryParseExact(child.InnerText, "yyyy/MM/dd hh:mm:ss.fff", null, System.Globalization.DateTimeStyles.None, out var result) ? result : defaultValue);
+			return (child == null ? defaultValue : DateTime.TryParseExact(child.InnerText, "yyyy/MM/dd HH:mm:ss.fff", null, System.Globalization.DateTimeStyles.None, out var result) ? result : defaultValue);
 		}
 		/// <summary>
 		/// Namespaced date child reader with the matched child returned through the out parameter.
@@ -1356,7 +1356,7 @@ namespace Alvotor.Utilities.Extensions {
 				throw new ArgumentNullException("namespaceURI");
 			}
 			child = element[localName, namespaceURI];
-			return (child == null ? defaultValue : DateTime.TryParseExact(child.InnerText, "yyyy/MM/dd hh:mm:ss.fff", null, System.Globalization.DateTimeStyles.None, out var result) ? result : defaultValue);
+			return (child == null ? defaultValue : DateTime.TryParseExact(child.InnerText, "yyyy/MM/dd HH:mm:ss.fff", null, System.Globalization.DateTimeStyles.None, out var result) ? result : defaultValue);
 		}
 	}
 

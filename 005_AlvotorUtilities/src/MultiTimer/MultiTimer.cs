@@ -171,6 +171,8 @@ namespace Alvotor.Utilities.MultiTimer
 			// A background thread does not keep the process alive at exit. This thread ends when
 			// Suspend interrupts it, which makes its Sleep or lock wait throw.
 			newThread.IsBackground = true;
+			// Active is true once Start returns, so a task added right after Start is accepted.
+			_running = true;
 			newThread.Start();
 			Log("Started...", LogLevel.Info);
 			return newThread;
@@ -582,7 +584,7 @@ namespace Alvotor.Utilities.MultiTimer
 		/// </summary>
 		private void PerformTasks()
 		{
-			// Active turns true only once this thread is running, and turns false again when it
+			// Active is already true from StartThread, and turns false again when this thread
 			// leaves the loop.
 			_running = true;
 			List<TimerTask> performance;

@@ -48,7 +48,7 @@ namespace Alvotor.Utilities.Database.SQL
             }
 
             var sb = new System.Text.StringBuilder();
-            sb.Append(" (");
+            sb.Append(" ");
 
             // Every entry but the last is written as clause, space, direction and a comma, for
             // example Name ASC, followed by the next entry. The last entry is written after the

@@ -189,7 +189,7 @@ namespace Alvotor.Utilities.MediaIDServices.DeductionTools
           var match = regex3.Match(words[index]);
           if (match.Success)
           {
-            deducedDisc = regex3.Match(volumeLabel).Result("${disc}").ToIntDef(0);
+            deducedDisc = match.Result("${disc}").ToIntDef(0);
             words.RemoveAt(index);
           }
         }

@@ -16,8 +16,8 @@ namespace Alvotor.Utilities.MediaIDServices.DeductionTools
     private static string CleanTitle(string rawTitle)
     {
       // I only want one space between words.
-      string cleanedTitle = Regex.Replace(rawTitle, @"\s+", " ");
-      cleanedTitle = cleanedTitle.Trim().Replace(".", " ").Replace("_", " ");
+      string cleanedTitle = Regex.Replace(rawTitle.Replace(".", " ").Replace("_", " "), @"\s+", " ");
+      cleanedTitle = cleanedTitle.Trim();
       return cleanedTitle;
     }
     /// <summary>
