@@ -216,7 +216,7 @@ namespace EltaTo.Media.Video
 
                 if (p.StarRating > 0)
                 {
-                    if (p.StarRating < 1 || p.StarRating > 5)
+                    if (p.StarRating >= 1 && p.StarRating <= 5)
                     {
                         if (this.StarRatingPeak < p.StarRating) this.StarRatingPeak = p.StarRating;
                         if (this.StarRatingAverage == 0.0 || this.StarRatingCount == 0)

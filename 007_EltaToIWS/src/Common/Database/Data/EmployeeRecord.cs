@@ -17,7 +17,7 @@ namespace EltaTo.IWS.Common.Database.Data
         public static string PERMISSION_KEY_LICENSE_ANY           = "license/*";
         public static string PERMISSION_KEY_LICENSE_MANAGE        = "license/manage";
         public static string PERMISSION_KEY_LICENSE_GENERATE_KEY  = "license/generatekey";
-        public static string PERMISSION_KEY_CONFIGURATION_ANY     = "cconfiguration/*";
+        public static string PERMISSION_KEY_CONFIGURATION_ANY     = "configuration/*";
         public static string PERMISSION_KEY_CONFIGURATION_MANAGE  = "configuration/manage";
         public static string PERMISSION_KEY_CHANGELOG_ANY         = "changelog/*";
         public static string PERMISSION_KEY_CHANGELOG_MANAGE      = "changelog/manage";

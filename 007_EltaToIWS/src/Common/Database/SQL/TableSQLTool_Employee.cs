@@ -388,7 +388,7 @@ namespace EltaTo.IWS.Common.Database.SQL
             StringBuilder sb = new StringBuilder();
             foreach (String key in permissions.Keys)
             {
-                if (!String.IsNullOrEmpty(key))
+                if (!String.IsNullOrEmpty(key) && permissions[key])
                 {
                     sb.Append(key);
                     sb.Append("\n");

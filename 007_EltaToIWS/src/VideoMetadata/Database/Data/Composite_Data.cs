@@ -960,7 +960,7 @@ namespace EltaTo.IWS.VideoMetadata.Database.Data
             {
                 MediumIDRecord id = new MediumIDRecord
                 {
-                    Kind = DiscIDKind.FIDv3Iso,
+                    Kind = DiscIDKind.FusionIDv3ISO,
                     Identifier = toImport.FIDv3IsoIdentifier,
                     PrivateData = toImport.FIDv3IsoPrivateData
                 };
@@ -970,7 +970,7 @@ namespace EltaTo.IWS.VideoMetadata.Database.Data
             {
                 MediumIDRecord id = new MediumIDRecord
                 {
-                    Kind = DiscIDKind.FIDv3,
+                    Kind = DiscIDKind.FusionIDv3,
                     Identifier = toImport.FIDv3Identifier,
                     PrivateData = toImport.FIDv3PrivateData
                 };
@@ -980,7 +980,7 @@ namespace EltaTo.IWS.VideoMetadata.Database.Data
             {
                 MediumIDRecord id = new MediumIDRecord
                 {
-                    Kind = DiscIDKind.FIDv2,
+                    Kind = DiscIDKind.FusionIDv2,
                     Identifier = toImport.FIDv2Identifier,
                     PrivateData = toImport.FIDv2PrivateData
                 };
@@ -990,7 +990,7 @@ namespace EltaTo.IWS.VideoMetadata.Database.Data
             {
                 MediumIDRecord id = new MediumIDRecord
                 {
-                    Kind = DiscIDKind.FIDv1,
+                    Kind = DiscIDKind.FusionIDv1,
                     Identifier = toImport.FIDv1Identifier,
                     PrivateData = toImport.FIDv1PrivateData,
                 };
@@ -1000,7 +1000,7 @@ namespace EltaTo.IWS.VideoMetadata.Database.Data
             {
                 MediumIDRecord id = new MediumIDRecord
                 {
-                    Kind = DiscIDKind.MSID,
+                    Kind = DiscIDKind.MicrosoftID,
                     Identifier = toImport.MSIDIdentifier,
                     PrivateData = toImport.MSIDPrivateData
                 };
