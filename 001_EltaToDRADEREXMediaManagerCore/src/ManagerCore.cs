@@ -47,7 +47,7 @@ namespace EltaTo.DRADEREX.MediaManager.Core
         /// Announces this tool under the manager service class and ID; its serial number and
         /// service ID also form the session ID sent on sign-in and sign-out.
         /// </summary>
-        private EltaTo.SNEBS.SNEBSClient _snebsClient = new SNEBS.SNEBSClient(SNEBSConstants.SNEBS_SERVICE_CLASS_MEDIAMANAGER, SNEBSConstants.SNEBS_SERVICE_ID_AKEMIMANAGER);
+        private EltaTo.SNEBS.SNEBSClient _snebsClient = new SNEBS.SNEBSClient(SNEBSConstants.SNEBS_SERVICE_CLASS_MEDIAMANAGER, SNEBSConstants.SNEBS_SERVICE_ID_AKEMIMANAGER, SNEBSConstants.SNEBS_SERVICE_PORT_NONEAVAILABLE);
         /// <summary>
         /// Starts as a default configuration, which is kept and written out when loading from file
         /// fails.
@@ -587,27 +587,27 @@ namespace EltaTo.DRADEREX.MediaManager.Core
         /// </summary>
         public void SimulateSNEBSEvent_AddMedium(Guid mediumGuid)
         {
-            this.SimulateSNEBSEvent(EltaTo.SNEBS.SNEBSURI.VIDEO_SERIES_ADDED, mediumGuid.ToString());
+            this.SimulateSNEBSEvent(EltaTo.SNEBS.SNEBSURI.VIDEO_MEDIUM_ADDED, mediumGuid.ToString());
         }
         public void SimulateSNEBSEvent_EditMedium(Guid mediumGuid)
         {
-            this.SimulateSNEBSEvent(EltaTo.SNEBS.SNEBSURI.VIDEO_SERIES_EDITED, mediumGuid.ToString());
+            this.SimulateSNEBSEvent(EltaTo.SNEBS.SNEBSURI.VIDEO_MEDIUM_EDITED, mediumGuid.ToString());
         }
         public void SimulateSNEBSEvent_DeleteMedium(Guid mediumGuid)
         {
-            this.SimulateSNEBSEvent(EltaTo.SNEBS.SNEBSURI.VIDEO_SERIES_REMOVED, mediumGuid.ToString());
+            this.SimulateSNEBSEvent(EltaTo.SNEBS.SNEBSURI.VIDEO_MEDIUM_REMOVED, mediumGuid.ToString());
         }
         public void SimulateSNEBSEvent_AddProgram(Guid programGuid)
         {
-            this.SimulateSNEBSEvent(EltaTo.SNEBS.SNEBSURI.VIDEO_SERIES_ADDED, programGuid.ToString());
+            this.SimulateSNEBSEvent(EltaTo.SNEBS.SNEBSURI.VIDEO_PROGRAM_ADDED, programGuid.ToString());
         }
         public void SimulateSNEBSEvent_EditProgram(Guid programGuid)
         {
-            this.SimulateSNEBSEvent(EltaTo.SNEBS.SNEBSURI.VIDEO_SERIES_EDITED, programGuid.ToString());
+            this.SimulateSNEBSEvent(EltaTo.SNEBS.SNEBSURI.VIDEO_PROGRAM_EDITED, programGuid.ToString());
         }
         public void SimulateSNEBSEvent_DeleteProgram(Guid programGuid)
         {
-            this.SimulateSNEBSEvent(EltaTo.SNEBS.SNEBSURI.VIDEO_SERIES_REMOVED, programGuid.ToString());
+            this.SimulateSNEBSEvent(EltaTo.SNEBS.SNEBSURI.VIDEO_PROGRAM_REMOVED, programGuid.ToString());
         }
         public void SimulateSNEBSEvent_AddSeries(Guid seriesGuid)
         {
