@@ -1,0 +1,180 @@
+/*
+ * Stand-in for the DRADEREX media server (Akemi Server), a host these machines lack: a plain console
+ * program that lets the manager's code run. It hosts the ClientTools WCF services (sign-in, video
+ * browser, video editor, storage) on http://<address>:<port>/<ServiceNames.X>, checks users against its
+ * settings file, keeps a small library (library.xml beside it) in memory and announces itself over
+ * SNEBS as a media server so that the connect dialog offers it.
+ *   mono DRADEREXServer.exe [address [port [settings.xml]]]   (defaults: 127.0.0.1, 5150, settings.xml beside the exe)
+ * Tests start it in-process: new StandInServer(null, "127.0.0.1", 0) takes a free port (see Port); Users
+ * and StorageFolders may be changed before Start.
+ */
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Serialization;
+using System.ServiceModel;
+using System.ServiceModel.Description;
+using System.Threading;
+using System.Xml.Linq;
+
+using EltaTo;
+using EltaTo.DRADEREX.ClientTools;
+using EltaTo.DRADEREX.ClientTools.Service;
+using EltaTo.DRADEREX.MediaManager.AkemiServerMgmtSvc;
+using EltaTo.SNEBS;
+
+namespace DRADEREX.Stubs
+{
+	public class StandInServer : IDisposable
+	{
+		readonly List<ServiceHost> _hosts = new List<ServiceHost>();
+		SNEBSClient _snebs;
+
+		public string Address { get; private set; }
+		/// <summary>The WCF port (a free one was picked when the constructor was given 0).</summary>
+		public int Port { get; private set; }
+		/// <summary>User name to password; sign-in and every call are checked against it.</summary>
+		public Dictionary<string, string> Users { get; set; }
+		/// <summary>The folders of the storage report and of Clean All Storage.</summary>
+		public List<string> StorageFolders { get; set; }
+		/// <summary>The library data file loaded by Start.</summary>
+		public string LibraryFile { get; set; }
+		/// <summary>The SNEBS serial number the stand-in announces itself with.</summary>
+		public string SwSerialNo { get; private set; }
+
+		/// <summary>settings.xml beside this assembly.</summary>
+		public static string DefaultSettingsFile
+		{
+			get { return Path.Combine(Path.GetDirectoryName(typeof(StandInServer).Assembly.Location), "settings.xml"); }
+		}
+
+		/// <summary>settingsFile null = DefaultSettingsFile; address null = 127.0.0.1; port -1 = NETPORT_AKEMI_SERVER_WCF, 0 = a free port.</summary>
+		public StandInServer(string settingsFile = null, string address = null, int port = -1)
+		{
+			Address = address ?? "127.0.0.1";
+			Port = port < 0 ? NetworkConstants.NETPORT_AKEMI_SERVER_WCF : port == 0 ? FreePort(Address) : port;
+			settingsFile = Path.GetFullPath(settingsFile ?? DefaultSettingsFile);
+			string folder = Path.GetDirectoryName(settingsFile);
+			XElement settings = XElement.Load(settingsFile);
+			Users = settings.Elements("user").ToDictionary(u => (string)u.Attribute("name"), u => (string)u.Attribute("password"));
+			StorageFolders = settings.Elements("storage").Select(s => Path.Combine(folder, (string)s.Attribute("folder"))).ToList();
+			LibraryFile = Path.Combine(folder, (string)settings.Element("library").Attribute("file"));
+			SwSerialNo = "UAkemiStandIn-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+		}
+
+		static int FreePort(string address)
+		{
+			var probe = new TcpListener(IPAddress.Parse(address), 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
+		}
+
+		/// <summary>Loads the library, opens the services and starts announcing over SNEBS.</summary>
+		public void Start()
+		{
+			var service = new MediaService(this);
+			LibraryData.Load(LibraryFile, service);
+			// One host a service: Mono hands every request on a port to the first endpoint of a host.
+			Open(service, typeof(MgrSignInContract), ServiceNames.SIGN_IN);
+			Open(service, typeof(IVideoBrowserContract), ServiceNames.VIDEO_BROWSER);
+			Open(service, typeof(IVideoEditorContract), ServiceNames.VIDEO_EDITOR);
+			Open(service, typeof(IStorageContract), ServiceNames.STORAGE);
+			Log("listening on http://" + Address + ":" + Port + "/ with " + service.ItemCount + " library items from " + LibraryFile);
+
+			_snebs = new SNEBSClient(SNEBSConstants.SNEBS_SERVICE_CLASS_MEDIASERVER, SNEBSConstants.SNEBS_SERVICE_ID_AKEMISERVER, Port);
+			_snebs.SwSerialNo = SwSerialNo;
+			try
+			{
+				_snebs.Start();
+				Log("announcing over SNEBS as " + SwSerialNo);
+			}
+			catch (Exception e)
+			{
+				Log("SNEBS not started (" + e.Message + "); the services run without events");
+			}
+		}
+
+		void Open(MediaService service, Type contract, string name)
+		{
+			var host = new ServiceHost(service, new Uri("http://" + Address + ":" + Port + "/" + name));
+			ServiceEndpoint endpoint = host.AddServiceEndpoint(contract, DRADEREXServerAddress.Binding(), "");
+			foreach (OperationDescription operation in endpoint.Contract.Operations)
+			{
+				operation.Behaviors.Remove<DataContractSerializerOperationBehavior>();
+				operation.Behaviors.Add(new KnownItems(operation));
+			}
+			host.Open();
+			_hosts.Add(host);
+		}
+
+		/// <summary>
+		/// Mono's formatter leaves an operation's known types (the contracts' ServiceKnownType) out of its
+		/// serializer for synchronous operations, so a series, medium or program returned as a MediaItem
+		/// fails to serialize; this hands them to the serializer.
+		/// </summary>
+		class KnownItems : DataContractSerializerOperationBehavior
+		{
+			readonly OperationDescription _operation;
+
+			public KnownItems(OperationDescription operation) : base(operation)
+			{
+				_operation = operation;
+			}
+
+			public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes)
+			{
+				return base.CreateSerializer(type, name, ns, _operation.KnownTypes.Union(knownTypes ?? new Type[0]).ToList());
+			}
+		}
+
+		public void Stop()
+		{
+			if (_snebs != null)
+				_snebs.Dispose();
+			_snebs = null;
+			foreach (ServiceHost host in _hosts)
+			{
+				try { host.Close(); }
+				catch (Exception) { host.Abort(); }
+			}
+			_hosts.Clear();
+		}
+
+		public void Dispose()
+		{
+			Stop();
+		}
+
+		/// <summary>Sends a SNEBS event (body: a Guid or a name as text) when SNEBS runs.</summary>
+		internal void SendEvent(string uri, string body)
+		{
+			Log("event " + uri + " " + body);
+			if (_snebs != null && _snebs.Active)
+				_snebs.SendEventMsg(uri, body);
+		}
+
+		internal void Log(string text)
+		{
+			Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " stand-in media server " + Port + ": " + text);
+		}
+
+		static void Main(string[] args)
+		{
+			string address = args.Length > 0 ? args[0] : null;
+			int port = args.Length > 1 ? int.Parse(args[1]) : -1;
+			var stop = new ManualResetEvent(false);
+			Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
+			using (var server = new StandInServer(args.Length > 2 ? args[2] : null, address, port))
+			{
+				server.Start();
+				Console.WriteLine("Stand-in media server running; Ctrl+C stops it.");
+				stop.WaitOne();
+			}
+		}
+	}
+}
