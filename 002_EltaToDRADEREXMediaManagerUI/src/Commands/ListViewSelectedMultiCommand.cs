@@ -5,7 +5,6 @@ using System.Windows.Input;
 using EltaTo.Media.Generic;
 using System.Windows.Controls;
 using System.Windows;
-using EltaTo.Artists;
 
 namespace EltaTo.DRADEREX.MediaManager.UI.Commands
 {

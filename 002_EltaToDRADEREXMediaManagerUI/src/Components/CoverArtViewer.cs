@@ -761,7 +761,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 		/// </summary>
 		private void puExportSaveAs_Click(object sender, RoutedEventArgs e)
 		{
-			object locker;
+			object locker = null;
 			if (this.Clear)
 			{
 				return;
@@ -854,7 +854,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 
 		private void puExportToClipboard_Click(object sender, RoutedEventArgs e)
 		{
-			object locker;
+			object locker = null;
 			if (this.Clear)
 			{
 				return;
@@ -988,7 +988,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 
 		private void puSelect_Click(object sender, RoutedEventArgs e)
 		{
-			object locker;
+			object locker = null;
 			try
 			{
 				System.IO.FileInfo fileInfo = null;

@@ -6,7 +6,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Tools
 {
 	internal static class ButtonTool
 	{
-		public static void ApplyImageToButton(Button button, BitmapImage bitmapImage)
+		public static void ApplyImageToButton(this Button button, BitmapImage bitmapImage)
 		{
 			if (bitmapImage == null)
 			{

@@ -17,6 +17,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Tools
 			GridViewColumnHeader gvcHeader;
 			GridViewColumn targetColumn;
 			foreach (GridViewColumn col in gridView.Columns) {
+				if (content.Equals( col.Header as String )) return col;
 				gvcHeader = col.Header as GridViewColumnHeader;
 				if (gvcHeader == null) continue;
 				if (gvcHeader.Content.Equals( content )) {
@@ -38,6 +39,8 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Tools
 			GridViewColumnHeader gvcHeader;
 			GridViewColumn targetColumn;
 			foreach (GridViewColumn col in gridView.Columns) {
+				// a plain-text header gets a header control, so that it can be clicked
+				if (content.Equals( col.Header as String )) col.Header = new GridViewColumnHeader { Content = content };
 				gvcHeader = col.Header as GridViewColumnHeader;
 				if (gvcHeader == null) continue;
 				if (gvcHeader.Content.Equals( content )) {

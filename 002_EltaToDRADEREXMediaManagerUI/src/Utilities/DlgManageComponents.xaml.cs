@@ -46,7 +46,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Utilities
 			if (gvc != null) gvc.DisplayMemberBinding = new Binding( "SwSerialNo" );
 
 			gvc = ListViewTool.GetColumn( lvItems, "Hw Serial No" );
-			if (gvc != null) gvc.DisplayMemberBinding = new Binding( "SwSerialNo" );
+			if (gvc != null) gvc.DisplayMemberBinding = new Binding( "HwSerialNo" );
 
 			gvc = ListViewTool.GetColumn( lvItems, "Nice (Friendly) Name" );
 			if (gvc != null) gvc.DisplayMemberBinding = new Binding( "NiceName" );

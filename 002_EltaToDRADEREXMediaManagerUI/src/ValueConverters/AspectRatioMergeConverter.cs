@@ -19,7 +19,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.ValueConverters
 			if (values == null) {
 				return "";
 			}
-			AspectRatio origRatio = AspectRatio.none;
+			AspectRatio origRatio = AspectRatio.Unknown;
 			AspectRatio overrideRatio = origRatio;
 			if (values.Count() > 0 && values[0] is AspectRatio) {
 				origRatio = (AspectRatio)values[0];

@@ -19,7 +19,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.ValueConverters
 			if (values == null) {
 				return "";
 			}
-			AudienceRating origRating = AudienceRating.none;
+			AudienceRating origRating = AudienceRating.NotRated;
 			AudienceRating overrideRating = origRating;
 			if (values.Count() > 0 && values[0] is AudienceRating) {
 				origRating = (AudienceRating)values[0];

@@ -9,6 +9,7 @@ using EltaTo.Media.Video;
 using EltaTo.DRADEREX.ClientTools.Agent.Video.Editor;
 using EltaTo.DRADEREX.MediaManager.Core;
 using EltaTo.DRADEREX.MediaManager.UI.Components;
+using EltaTo.DRADEREX.MediaManager.UI.Dialogs;
 using EltaTo.DRADEREX.MediaManager.UI.Tools;
 
 namespace EltaTo.DRADEREX.MediaManager.UI.Video
@@ -206,8 +207,8 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
             switch (selector.SelectedIndex) {
             case 0: kind = EltaTo.Media.Generic.MediumKind.DVD; break;
             case 1: kind = EltaTo.Media.Generic.MediumKind.HDDVD; break;
-            case 2: kind = EltaTo.Media.Generic.MediumKind.BLURAY; break;
-            case 3: kind = EltaTo.Media.Generic.MediumKind.UHDBLURAY; break;
+            case 2: kind = EltaTo.Media.Generic.MediumKind.BD; break;
+            case 3: kind = EltaTo.Media.Generic.MediumKind.BD4K; break;
             case 4: kind = EltaTo.Media.Generic.MediumKind.UMD; break;
             case 5: kind = EltaTo.Media.Generic.MediumKind.VHS; break;
             }
@@ -324,8 +325,8 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
             switch (kind) {
             case EltaTo.Media.Generic.MediumKind.DVD: cbx.SelectedIndex = 0; break;
             case EltaTo.Media.Generic.MediumKind.HDDVD: cbx.SelectedIndex = 1; break;
-            case EltaTo.Media.Generic.MediumKind.BLURAY: cbx.SelectedIndex = 2; break;
-            case EltaTo.Media.Generic.MediumKind.UHDBLURAY: cbx.SelectedIndex = 3; break;
+            case EltaTo.Media.Generic.MediumKind.BD: cbx.SelectedIndex = 2; break;
+            case EltaTo.Media.Generic.MediumKind.BD4K: cbx.SelectedIndex = 3; break;
             case EltaTo.Media.Generic.MediumKind.UMD: cbx.SelectedIndex = 4; break;
             case EltaTo.Media.Generic.MediumKind.VHS: cbx.SelectedIndex = 5; break;
             }

@@ -10,7 +10,7 @@ using System.Windows.Input;
 using EltaTo.DRADEREX.ClientTools.Agent.Video.Browser.Fetch;
 using EltaTo.DRADEREX.ClientTools.Agent.Video.Editor;
 using EltaTo.DRADEREX.ClientTools.Agent.Video.Import;
-using EltaTo.DRADEREX.ClientTools.CoverArtCache;
+using static EltaTo.DRADEREX.ClientTools.CoverArtCache;
 using EltaTo.DRADEREX.MediaManager.Components;
 using EltaTo.DRADEREX.MediaManager.Core;
 using EltaTo.DRADEREX.MediaManager.UI.Components;
@@ -22,7 +22,6 @@ using EltaTo.Media.Generic;
 using EltaTo.Media.Video;
 using EltaTo.Media.Video.Bookmarks;
 using EltaTo.Storage;
-using Axftws;
 
 #pragma warning disable 1591
 
@@ -140,7 +139,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 			Program.PlotSummarySource = "";
 			Program.Review = "";
 			Program.Bonus = false;
-			Program.ZoomMode = ZoomMode.Fit;
+			Program.ZoomMode = ZoomMode.BestFit;
 			Program.ZoomLevel = 100;
 
 			foreach (var item in categories) Program.CategoryAdd(item.Name, 0);
@@ -205,7 +204,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 		void coverArtViewer_OnNeedImageStream(ref Stream imageStream, ref bool ownsStream)
 		{
 			if (Program == null) return;
-			var loc = ManagerCore.GetInstance().GetVideoCoverArt(Program.ArtMD5);
+			var loc = ManagerCore.GetInstance().GetVideoCoverArt(Program.ArtMD5, 0, 0);
 			if (loc == null) return;
 
 			imageStream = new FileStream(loc.FullName, System.IO.FileMode.Open, FileAccess.Read);
@@ -215,7 +214,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 		void coverArtViewer_OnNeedImageFile(ref FileInfo imageFile)
 		{
 			if (Program == null) return;
-			imageFile = ManagerCore.GetInstance().GetVideoCoverArt(Program.ArtMD5);
+			imageFile = ManagerCore.GetInstance().GetVideoCoverArt(Program.ArtMD5, 0, 0);
 		}
 
 		private void txtTitleDisplay_TextChanged(object sender, TextChangedEventArgs e)
@@ -313,14 +312,14 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 			if (Program == null) return;
 			var lst = sender as ComboBox;
 			if (lst == null) return;
-			AspectRatio ar = AspectRatio.Other;
+			AspectRatio ar = AspectRatio.Unknown;
 			switch (lst.SelectedIndex)
 			{
-				case 0: ar = AspectRatio.R2_35; break;
-				case 1: ar = AspectRatio.R1_85; break;
-				case 2: ar = AspectRatio.R16_9; break;
-				case 3: ar = AspectRatio.R4_3; break;
-				case 4: ar = AspectRatio.R1_33; break;
+				case 0: ar = AspectRatio.Cinemascope; break;
+				case 1: ar = AspectRatio.ThirtyFiveMM; break;
+				case 2: ar = AspectRatio.Widescreen; break;
+				case 3: ar = AspectRatio.Standard; break;
+				case 4: ar = AspectRatio.Standard; break;
 			}
 			if (lst == lstVideoAspectRatio) Program.VideoAspectRatio = ar;
 			if (lst == lstDiscAspectRatio) Program.DiscAspectRatio = ar;
@@ -331,17 +330,17 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 			if (Program == null) return;
 			var lst = sender as ComboBox;
 			if (lst == null) return;
-			AudienceRating ar = AudienceRating.None;
+			AudienceRating ar = AudienceRating.NotRated;
 			switch (lst.SelectedIndex)
 			{
-				case (int)(0): ar = AudienceRating.None; break;
+				case (int)(0): ar = AudienceRating.NotRated; break;
 				case (int)(1): ar = AudienceRating.P; break;
 				case (int)(2): ar = AudienceRating.G; break;
 				case (int)(3): ar = AudienceRating.PG; break;
 				case (int)(4): ar = AudienceRating.PG13; break;
 				case (int)(5): ar = AudienceRating.R; break;
 				case (int)(6): ar = AudienceRating.NC17; break;
-				case (int)(7): ar = AudienceRating.NR; break;
+				case (int)(7): ar = AudienceRating.NotRated; break;
 				case (int)(8): ar = AudienceRating.NA; break;
 				case (int)(9): ar = AudienceRating.X; break;
 				case (int)(10): ar = AudienceRating.XXX; break;
@@ -364,19 +363,19 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 			switch (lstZoomMode.SelectedIndex)
 			{
 				case 0:
-					Program.ZoomMode = ZoomMode.Fit;
+					Program.ZoomMode = ZoomMode.BestFit;
 					sliderZoomLevel.Value = 100;
 					break;
 				case 1:
-					Program.ZoomMode = ZoomMode.Fill;
+					Program.ZoomMode = ZoomMode.Stretch;
 					sliderZoomLevel.Value = 100;
 					break;
 				case 2:
-					Program.ZoomMode = ZoomMode.ActualSize;
+					Program.ZoomMode = ZoomMode.None;
 					sliderZoomLevel.Value = 100;
 					break;
 				case 3:
-					Program.ZoomMode = ZoomMode.Percent;
+					Program.ZoomMode = ZoomMode.Zoom;
 					sliderZoomLevel.IsEnabled = true;
 					break;
 			}
@@ -521,11 +520,10 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 			if (cbx == null) return;
 			switch (ar)
 			{
-				case AspectRatio.R2_35: cbx.SelectedIndex = 0; break;
-				case AspectRatio.R1_85: cbx.SelectedIndex = 1; break;
-				case AspectRatio.R16_9: if (cbx.Items.Count > 2) cbx.SelectedIndex = 2; break;
-				case AspectRatio.R4_3: if (cbx.Items.Count > 2) cbx.SelectedIndex = 3; break;
-				case AspectRatio.R1_33: if (cbx.Items.Count > 2) cbx.SelectedIndex = 4; break;
+				case AspectRatio.Cinemascope: cbx.SelectedIndex = 0; break;
+				case AspectRatio.ThirtyFiveMM: cbx.SelectedIndex = 1; break;
+				case AspectRatio.Widescreen: if (cbx.Items.Count > 2) cbx.SelectedIndex = 2; break;
+				case AspectRatio.Standard: if (cbx.Items.Count > 2) cbx.SelectedIndex = 3; break;
 			}
 		}
 
@@ -534,14 +532,13 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 			if (cbx == null) return;
 			switch (ar)
 			{
-				case AudienceRating.None: cbx.SelectedIndex = 0; break;
+				case AudienceRating.NotRated: cbx.SelectedIndex = 0; break;
 				case AudienceRating.P: cbx.SelectedIndex = 1; break;
 				case AudienceRating.G: cbx.SelectedIndex = 2; break;
 				case AudienceRating.PG: cbx.SelectedIndex = 3; break;
 				case AudienceRating.PG13: cbx.SelectedIndex = 4; break;
 				case AudienceRating.R: cbx.SelectedIndex = 5; break;
 				case AudienceRating.NC17: cbx.SelectedIndex = 6; break;
-				case AudienceRating.NR: cbx.SelectedIndex = 7; break;
 				case AudienceRating.NA: cbx.SelectedIndex = 8; break;
 				case AudienceRating.X: cbx.SelectedIndex = 9; break;
 				case AudienceRating.XXX: cbx.SelectedIndex = 10; break;
@@ -555,10 +552,10 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 			slide.IsEnabled = false;
 			switch (zoomMode)
 			{
-				case ZoomMode.Fit: cbx.SelectedIndex = 0; break;
-				case ZoomMode.Fill: cbx.SelectedIndex = 1; break;
-				case ZoomMode.ActualSize: cbx.SelectedIndex = 2; break;
-				case ZoomMode.Percent:
+				case ZoomMode.BestFit: cbx.SelectedIndex = 0; break;
+				case ZoomMode.Stretch: cbx.SelectedIndex = 1; break;
+				case ZoomMode.None: cbx.SelectedIndex = 2; break;
+				case ZoomMode.Zoom:
 					cbx.SelectedIndex = 3;
 					slide.IsEnabled = true;
 					break;
@@ -644,7 +641,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 		{
 			if (program == null) return;
 
-			var loc = ManagerCore.GetInstance().GetVideoCoverArt(program.ArtMD5);
+			var loc = ManagerCore.GetInstance().GetVideoCoverArt(program.ArtMD5, 0, 0);
 			if (loc != null) coverArtViewer.Refresh();
 
 			txtTitleDisplay.SetBinding(TextBox.TextProperty, MakeBindingTo(program, "TitleDisplay", BindingMode.Default, null));

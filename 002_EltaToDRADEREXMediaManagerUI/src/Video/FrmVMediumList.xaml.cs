@@ -18,6 +18,7 @@ using EltaTo.DRADEREX.MediaManager.Core.ExportTools;
 using EltaTo.DRADEREX.MediaManager.UI;
 using EltaTo.DRADEREX.MediaManager.UI.Commands;
 using EltaTo.DRADEREX.MediaManager.UI.Components;
+using EltaTo.DRADEREX.MediaManager.UI.Dialogs;
 using EltaTo.DRADEREX.MediaManager.UI.Tools;
 using EltaTo.DRADEREX.MediaManager.UI.Video.Dialogs;
 using EltaTo.DRADEREX.MediaManager.UI.ValueConverters;
@@ -556,7 +557,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
                 if (participant != null && participant is Participant)
                 {
                     this.Model.FilterParticipation = new Participation[1];
-                    this.Model.FilterParticipation[0] = new Participation(((Participant)participant).Name, ParticipantKind.Unspecified);
+                    this.Model.FilterParticipation[0] = new Participation(((Participant)participant).Name, ParticipantKind.Unknown);
                 }
             }
 

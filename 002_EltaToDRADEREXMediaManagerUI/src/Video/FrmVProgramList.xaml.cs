@@ -1,5 +1,5 @@
 using Alvotor.Utilities.Extensions;
-using EltaTo.DRADEREX.ClientTools.CoverArtCache;
+using static EltaTo.DRADEREX.ClientTools.CoverArtCache;
 using EltaTo.DRADEREX.ClientTools.Resources.Graphics.Icons;
 using EltaTo.DRADEREX.MediaManager.Components;
 using EltaTo.DRADEREX.MediaManager.Core;
@@ -539,7 +539,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 
             puEditAudienceRatingNotRated.IsChecked = (p.AudienceRating == AudienceRating.NotRated);
             puEditAudienceRatingX.IsChecked = (p.AudienceRating == AudienceRating.X);
-            puEditAudienceRatingUnRated.IsChecked = (p.AudienceRating == AudienceRating.UnRated);
+            puEditAudienceRatingUnRated.IsChecked = (p.AudienceRating == AudienceRating.Unrated);
             puEditAudienceRatingNC17.IsChecked = (p.AudienceRating == AudienceRating.NC17);
             puEditAudienceRatingTVMA.IsChecked = (p.AudienceRating == AudienceRating.TVMA);
             puEditAudienceRatingR.IsChecked = (p.AudienceRating == AudienceRating.R);
@@ -554,7 +554,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
                 (p.AudienceRatingUser == AudienceRating.NotRated);
             puEditAudienceRatingUserX.IsChecked = (p.AudienceRatingUser == AudienceRating.X);
             puEditAudienceRatingUserUnRated.IsChecked =
-                (p.AudienceRatingUser == AudienceRating.UnRated);
+                (p.AudienceRatingUser == AudienceRating.Unrated);
             puEditAudienceRatingUserNC17.IsChecked = (p.AudienceRatingUser == AudienceRating.NC17);
             puEditAudienceRatingUserTVMA.IsChecked = (p.AudienceRatingUser == AudienceRating.TVMA);
             puEditAudienceRatingUserR.IsChecked = (p.AudienceRatingUser == AudienceRating.R);
@@ -732,7 +732,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 
                 if (item != null && item is Participant)
                 {
-                    Model.FilterParticipation = new Participation[] { new Participation(((Participant)item).Name, ParticipantKind.Unspecified) };
+                    Model.FilterParticipation = new Participation[] { new Participation(((Participant)item).Name, ParticipantKind.Unknown) };
                 }
             }
 
@@ -850,7 +850,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
                 fileInfo.Delete();
 
             // Export all relevant cover art and create the HTML content
-            ManagerCore.GetInstance().CoverArtCache.Export(MediaKind.VideoProgram, coverArtDirInfo);
+            ManagerCore.GetInstance().CoverArtCache.Export(MediaKind.Video, coverArtDirInfo);
             StreamWriter writer = new StreamWriter(fileInfo.FullName);
             try { writer.Write(HTMLExportTool.VProgram_List(coverArtDirInfo.Name, Model.Items.ToList())); }
             finally { if (writer != null) writer.Dispose(); }

@@ -14,14 +14,13 @@ using Alvotor.Utilities.Extensions;
 
 using EltaTo.Storage;
 using EltaTo.Media.Generic;
-using EltaTo.Media.Generic.Filter;
-using EltaTo.Media.Generic.Sort;
 using EltaTo.Media.Video;
-using EltaTo.DRADEREX.ClientTools.CoverArtCache;
+using static EltaTo.DRADEREX.ClientTools.CoverArtCache;
 using EltaTo.DRADEREX.ClientTools.Resources.Graphics.Icons;
 using EltaTo.DRADEREX.MediaManager.Components;
 using EltaTo.DRADEREX.MediaManager.UI.Components;
 using EltaTo.DRADEREX.MediaManager.UI.Commands;
+using EltaTo.DRADEREX.MediaManager.UI.Dialogs;
 using EltaTo.DRADEREX.MediaManager.UI.Tools;
 using EltaTo.DRADEREX.MediaManager.UI.ValueConverters;
 using EltaTo.DRADEREX.MediaManager.Core;
@@ -656,7 +655,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 				if (o != null && o is Participant)
 				{
 					this.Model.FilterParticipation = new Participation[1];
-					this.Model.FilterParticipation[0] = new Participation(((Participant)o).Name, ParticipantKind.Undefined);
+					this.Model.FilterParticipation[0] = new Participation(((Participant)o).Name, ParticipantKind.Unknown);
 				}
 			}
 			#endregion
@@ -745,7 +744,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 
 			// Export cover art
 			ManagerCore core = ManagerCore.GetInstance();
-			core.CoverArtCache.Export(MediaKind.Cover, dirCovers);
+			core.CoverArtCache.Export(MediaKind.Video, dirCovers);
 
 			// Create or re-write report
 			StreamWriter sw = new StreamWriter(fileInfo.FullName);

@@ -12,7 +12,7 @@ using EltaTo.DRADEREX.MediaManager.UI.Components;
 using EltaTo.Media.Generic;
 using EltaTo.Media.Video;
 using EltaTo.DRADEREX.MediaManager.Core;
-using EltaTo.DRADEREX.ClientTools.CoverArtCache;
+using static EltaTo.DRADEREX.ClientTools.CoverArtCache;
 using EltaTo.Storage;
 
 

@@ -246,7 +246,7 @@ namespace Alvotor.WPF.Internationalization
                         }
 
                         // Check for specific elements with Column
-                        ListView list = (child as ListView);
+                        System.Windows.Controls.ListView list = (child as System.Windows.Controls.ListView);
                         if (list != null &&
                             list.View != null &&
                             list.View is GridView)

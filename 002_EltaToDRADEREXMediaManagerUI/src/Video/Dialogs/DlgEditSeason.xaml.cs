@@ -58,7 +58,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video.Dialogs
             optTV.IsChecked = season != 0;
             spinValue.Value = season;
             if (ShowDialog() == true)
-                return spinValue.Value;
+                return optMovie.IsChecked == true ? 0 : spinValue.Value;
             else
                 return null;
         }

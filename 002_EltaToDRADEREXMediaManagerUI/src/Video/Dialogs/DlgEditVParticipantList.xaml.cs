@@ -88,11 +88,11 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video.Dialogs
                 case 0: return ParticipantKind.Actor;
                 case 1: return ParticipantKind.Director;
                 case 2: return ParticipantKind.Producer;
-                case 3: return ParticipantKind.ExecProducer;
+                case 3: return ParticipantKind.ExecutiveProducer;
                 case 4: return ParticipantKind.Creator;
                 case 5: return ParticipantKind.Writer;
             }
-            return ParticipantKind.None;
+            return ParticipantKind.Unknown;
         }
 
         private bool WouldDuplicate(Participant participant, ParticipantKind kind)
@@ -154,7 +154,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video.Dialogs
             puKindActor.IsChecked = part.Kind == ParticipantKind.Actor;
             puKindDirector.IsChecked = part.Kind == ParticipantKind.Director;
             puKindProducer.IsChecked = part.Kind == ParticipantKind.Producer;
-            puKindExecProducer.IsChecked = part.Kind == ParticipantKind.ExecProducer;
+            puKindExecProducer.IsChecked = part.Kind == ParticipantKind.ExecutiveProducer;
             puKindCreator.IsChecked = part.Kind == ParticipantKind.Creator;
             puKindWriter.IsChecked = part.Kind == ParticipantKind.Writer;
         }

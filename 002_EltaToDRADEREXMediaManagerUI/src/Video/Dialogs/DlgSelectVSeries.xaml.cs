@@ -9,8 +9,8 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video.Dialogs
     /// </summary>
     public partial class DlgSelectVSeries: Window
     {
-        private Components.VideoListModel<EltaTo.Media.Video.VSeries> _model;
-        public Components.VideoListModel<EltaTo.Media.Video.VSeries> Model
+        private DRADEREX.MediaManager.Components.VideoListModel<EltaTo.Media.Video.VSeries> _model;
+        public DRADEREX.MediaManager.Components.VideoListModel<EltaTo.Media.Video.VSeries> Model
         {
             get { return _model; }
             private set { _model = value; }
@@ -23,13 +23,13 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video.Dialogs
             InitializeComponent();
             this.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
-            this.Model = new Components.VideoListModel<EltaTo.Media.Video.VSeries>(mgrmodel);
+            this.Model = new DRADEREX.MediaManager.Components.VideoListModel<EltaTo.Media.Video.VSeries>(mgrmodel);
             this.Model.All = true;
             this.Model.MgrModel.AddWindow(this);
 
-            this.Model.OnFetchProgress += new Components.VideoListModel<EltaTo.Media.Video.VSeries>.FetchProgressDelegate(
+            this.Model.OnFetchProgress += new DRADEREX.MediaManager.Components.VideoListModel<EltaTo.Media.Video.VSeries>.FetchProgressDelegate(
                 Model_OnFetchProgress);
-            this.Model.OnFetchComplete += new Components.VideoListModel<EltaTo.Media.Video.VSeries>.FetchCompleteDelegate(
+            this.Model.OnFetchComplete += new DRADEREX.MediaManager.Components.VideoListModel<EltaTo.Media.Video.VSeries>.FetchCompleteDelegate(
                 Model_OnFetchComplete);
 
             this.lstSeries.ItemsSource = this.Model.Items;

@@ -79,7 +79,30 @@ namespace EltaTo.Media.Generic
         /// <summary>
         /// TV Parental Guidelines.
         /// </summary>
-        TVY = 9000
+        TVY = 9000,
+
+        // Added after the members above, which keep their numbers. The value places each one on
+        // the same scale (lower is for an older audience).
+
+        /// <summary>
+        /// P (pre-school, for all ages).
+        /// </summary>
+        P = 9500,
+
+        /// <summary>
+        /// NA (rating not available).
+        /// </summary>
+        NA = 200,
+
+        /// <summary>
+        /// XXX (adults only, explicit).
+        /// </summary>
+        XXX = 20,
+
+        /// <summary>
+        /// Adult (adults only).
+        /// </summary>
+        Adult = 50
     }
 
 
@@ -159,7 +182,19 @@ namespace EltaTo.Media.Generic
         /// <summary>
         /// Blu-Ray 4K Disc
         /// </summary>
-        BD4K
+        BD4K,
+        /// <summary>
+        /// HD DVD
+        /// </summary>
+        HDDVD,
+        /// <summary>
+        /// Universal Media Disc
+        /// </summary>
+        UMD,
+        /// <summary>
+        /// VHS tape
+        /// </summary>
+        VHS
     }
 
     /// <summary>

@@ -1,4 +1,3 @@
-using ElderaWPFTools;
 
 namespace EltaTo.DRADEREX.MediaManager
 {

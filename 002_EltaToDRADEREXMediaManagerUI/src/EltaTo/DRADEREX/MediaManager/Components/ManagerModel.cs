@@ -199,7 +199,7 @@ namespace EltaTo.DRADEREX.MediaManager.Components
                 {
                     _agentFetchVCategoryList = this.Core.GetAgent_CategoryList(0);
                     _agentFetchVCategoryList.OnComplete += new ListVideoCGPAgent<string>.CompleteDelegate(_agentFetchVCategoryList_OnComplete);
-                    _agentFetchVCategoryList.Start(0, -1, null, ParticipantKind.None, AudienceRating.None, null, true);
+                    _agentFetchVCategoryList.Start(0, -1, null, ParticipantKind.Unknown, AudienceRating.NotRated, null, true);
                 }
                 catch { }
             }
@@ -233,7 +233,7 @@ namespace EltaTo.DRADEREX.MediaManager.Components
                 {
                     _agentFetchVGenreList = this.Core.GetAgent_GenreList(0);
                     _agentFetchVGenreList.OnComplete += new ListVideoCGPAgent<string>.CompleteDelegate(_agentFetchVGenreList_OnComplete);
-                    _agentFetchVGenreList.Start(0, -1, null, ParticipantKind.None, AudienceRating.None, null, true);
+                    _agentFetchVGenreList.Start(0, -1, null, ParticipantKind.Unknown, AudienceRating.NotRated, null, true);
                 }
                 catch { }
             }
@@ -267,7 +267,7 @@ namespace EltaTo.DRADEREX.MediaManager.Components
                 {
                     _agentFetchVParticipantList = this.Core.GetAgent_ParticipantList(0);
                     _agentFetchVParticipantList.OnComplete += new ListVideoCGPAgent<Participant>.CompleteDelegate(_agentFetchVParticipantList_OnComplete);
-                    _agentFetchVParticipantList.Start(0, -1, null, ParticipantKind.None, AudienceRating.None, null, true);
+                    _agentFetchVParticipantList.Start(0, -1, null, ParticipantKind.Unknown, AudienceRating.NotRated, null, true);
                 }
                 catch { }
             }

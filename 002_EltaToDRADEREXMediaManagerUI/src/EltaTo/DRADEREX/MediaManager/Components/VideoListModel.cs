@@ -5,15 +5,11 @@ using System.IO;
 using System.Windows;
 using EltaTo.DRADEREX.ClientTools.Agent.Video.Browser.List;
 using EltaTo.DRADEREX.ClientTools.Agent.Video.Editor;
-using EltaTo.DRADEREX.ClientTools.Agent.Video.Player;
 using EltaTo.DRADEREX.MediaManager.Core;
-using EltaTo.IO;
 using EltaTo.Media.Video;
 using EltaTo.Media.Generic;
 using EltaTo.Media.Video.Bookmarks;
 using EltaTo.SNEBS;
-using EltaTo.Utilities;
-using ElderaWPFTools;
 
 namespace EltaTo.DRADEREX.MediaManager.Components
 {
@@ -306,7 +302,7 @@ namespace EltaTo.DRADEREX.MediaManager.Components
 					0, -1,
 					FilterCategory, FilterGenre, FilterParticipation, FilterSearchTerms,
 					FilterByMedium, Guid.Empty, FilterBySeries,
-					AudienceRating.Undefined, null,
+					AudienceRating.NotRated, null,
 					SortByField, SortAscending, 0);
 			}
 		}
