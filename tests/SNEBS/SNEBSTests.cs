@@ -49,7 +49,7 @@ namespace DRADEREX.Tests.SNEBS
                 a.Start();
                 b.Start();
                 Assert.True(Net.WaitFor(() => seen("A join TestSw-B") && seen("B join TestSw-A"), 8000), "joins");
-                Assert.Equal(5150, b.FindPeers("Akemi Server").Single().SvcPort);
+                Assert.Equal(5150, b.FindPeers("Akemi Server").Single(p => p.SwSerialNo == "TestSw-A").SvcPort);
 
                 Assert.True(a.SendEventMsg("/test/all", "hi"));
                 Assert.True(Net.WaitFor(() => seen("B msg /test/all hi"), 3000), "broadcast");
