@@ -22,16 +22,17 @@ namespace DRADEREX.Tests.IWS
             return new DBConfig(database, IPAddress.Loopback, int.Parse(port), "postgres", "trust");
         }
 
-        // A fresh database for each test, with the change log and its triggers' helper function.
+        // A fresh database for each test (no enlisting: Mono's WCF in the client tests can leave a finished
+        // TransactionScope on the test thread), with the change log and its triggers' helper function.
         static NpgsqlConnection NewDatabase()
         {
             string name = "t" + Guid.NewGuid().ToString("N");
-            using (var admin = new NpgsqlConnection(Config("postgres").ConnectionString()))
+            using (var admin = new NpgsqlConnection(Config("postgres").ConnectionString() + ";Enlist=false"))
             {
                 admin.Open();
                 Exec(admin, "CREATE DATABASE " + name);
             }
-            var db = new NpgsqlConnection(Config(name).ConnectionString());
+            var db = new NpgsqlConnection(Config(name).ConnectionString() + ";Enlist=false");
             db.Open();
             Exec(db, TableSQLTool_Common.CreateFunction_UpdateLastEditedOn().Replace("RETURNS opaque", "RETURNS trigger"));
             Exec(db, TableSQLTool_ChangeLog.CreateSequence());
