@@ -449,11 +449,11 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
                         }
                         if (Op == Operation.Add)
                         {
-                            this.MgrModel.Core.SimulateSNEBSEvent_AddProgram(this.Series.Guid);
+                            this.MgrModel.Core.SimulateSNEBSEvent_AddSeries(this.Series.Guid);
                         }
                         else
                         {
-                            this.MgrModel.Core.SimulateSNEBSEvent_EditProgram(this.Series.Guid);
+                            this.MgrModel.Core.SimulateSNEBSEvent_EditSeries(this.Series.Guid);
                         }
 
                         this.DialogResult = true; // All done.

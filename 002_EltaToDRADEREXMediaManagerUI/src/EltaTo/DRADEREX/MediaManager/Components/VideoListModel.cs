@@ -284,6 +284,7 @@ namespace EltaTo.DRADEREX.MediaManager.Components
 					fetcher = MgrModel.Core.GetAgent_VideoList<T>(100, _all);
 					if (fetcher == null)
 						return;
+					_agentFetchList = fetcher;
 				}
 				catch
 				{
@@ -379,7 +380,9 @@ namespace EltaTo.DRADEREX.MediaManager.Components
 					if (error != null) return;
 
 					// Tell the MgrModel...
-					MgrModel.Core.SimulateSNEBSEvent_DeleteSeries(guid);
+					if (typeof(T) == typeof(VMedium)) MgrModel.Core.SimulateSNEBSEvent_DeleteMedium(guid);
+					else if (typeof(T) == typeof(VProgram)) MgrModel.Core.SimulateSNEBSEvent_DeleteProgram(guid);
+					else MgrModel.Core.SimulateSNEBSEvent_DeleteSeries(guid);
 				};
 				agent.StartDelete(guid);
 			}
