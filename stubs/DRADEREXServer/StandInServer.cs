@@ -103,33 +103,9 @@ namespace DRADEREX.Stubs
 		{
 			var host = new ServiceHost(service, new Uri("http://" + Address + ":" + Port + "/" + name));
 			ServiceEndpoint endpoint = host.AddServiceEndpoint(contract, DRADEREXServerAddress.Binding(), "");
-			foreach (OperationDescription operation in endpoint.Contract.Operations)
-			{
-				operation.Behaviors.Remove<DataContractSerializerOperationBehavior>();
-				operation.Behaviors.Add(new KnownItems(operation));
-			}
+			KnownTypesBehavior.ApplyTo(endpoint);
 			host.Open();
 			_hosts.Add(host);
-		}
-
-		/// <summary>
-		/// Mono's formatter leaves an operation's known types (the contracts' ServiceKnownType) out of its
-		/// serializer for synchronous operations, so a series, medium or program returned as a MediaItem
-		/// fails to serialize; this hands them to the serializer.
-		/// </summary>
-		class KnownItems : DataContractSerializerOperationBehavior
-		{
-			readonly OperationDescription _operation;
-
-			public KnownItems(OperationDescription operation) : base(operation)
-			{
-				_operation = operation;
-			}
-
-			public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes)
-			{
-				return base.CreateSerializer(type, name, ns, _operation.KnownTypes.Union(knownTypes ?? new Type[0]).ToList());
-			}
 		}
 
 		public void Stop()

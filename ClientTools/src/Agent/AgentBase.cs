@@ -126,11 +126,7 @@ namespace EltaTo.DRADEREX.ClientTools.Agent
         internal static R Call<C, R>(EndpointAddress endpoint, Func<C, R> call, Action<ICommunicationObject> opened)
         {
             ChannelFactory<C> factory = new ChannelFactory<C>(DRADEREXServerAddress.Binding(), endpoint);
-            foreach (OperationDescription operation in factory.Endpoint.Contract.Operations)
-            {
-                operation.Behaviors.Remove<DataContractSerializerOperationBehavior>();
-                operation.Behaviors.Add(new KnownTypesBehavior(operation));
-            }
+            KnownTypesBehavior.ApplyTo(factory.Endpoint);
             if (opened != null) { opened(factory); }
             try
             {
@@ -142,26 +138,6 @@ namespace EltaTo.DRADEREX.ClientTools.Agent
             {
                 factory.Abort();
                 throw;
-            }
-        }
-
-        /// <summary>
-        /// Hands every serializer of an operation its known types (the series, mediums and programs a
-        /// MediaItem stands for), which Mono's client passes on for asynchronous operations only.
-        /// </summary>
-        private class KnownTypesBehavior : DataContractSerializerOperationBehavior
-        {
-            private readonly OperationDescription _operation;
-
-            public KnownTypesBehavior(OperationDescription operation)
-                : base(operation)
-            {
-                _operation = operation;
-            }
-
-            public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes)
-            {
-                return base.CreateSerializer(type, name, ns, _operation.KnownTypes.Union(knownTypes ?? new Type[0]).ToList());
             }
         }
 
