@@ -136,6 +136,17 @@ namespace DRADEREX.Tests.Client
             public override void Post(SendOrPostCallback callback, object state) { Interlocked.Increment(ref Posts); base.Post(callback, state); }
         }
 
+        // Job P1 (core part): start-up made the cover-art cache and the configuration file; a saved setting reads back.
+        [Fact]
+        public void StartUpKeepsConfigurationAndCache()
+        {
+            Assert.True(Directory.Exists(Path.Combine(fixture.Folder.FullName, "common", "CoverArtCache")));
+            core.Config.CoverArtCacheLocation = "elsewhere";
+            Assert.True(core.SaveConfiguration());
+            FileInfo file = new DirectoryInfo(Path.Combine(fixture.Folder.FullName, "user")).GetFiles("*DRADEREXManagerConfig.xml").Single();
+            Assert.Equal("elsewhere", Configuration.LoadFromFile(file).CoverArtCacheLocation);
+        }
+
         // Job P2: good credentials sign in, raise OnConnected with the address, and the core is connected.
         [Fact]
         public void ConnectRaisesOnConnected()
