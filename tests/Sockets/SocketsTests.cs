@@ -94,6 +94,8 @@ namespace DRADEREX.Tests.Sockets
 
                 string post = Ask(server.Port, "POST /echo?a=2 HTTP/1.1\r\nContent-Type: application/x-www-form-urlencoded\r\nContent-Length: 7\r\n\r\nc=x%3Ay");
                 Assert.EndsWith("\r\n\r\nPOST 2||x:y", post);
+                string chunked = Ask(server.Port, "POST /echo?a=3 HTTP/1.1\r\nContent-Type: application/x-www-form-urlencoded\r\nTransfer-Encoding: chunked\r\n\r\n5\r\nc=abc\r\n0\r\n\r\n");
+                Assert.EndsWith("\r\n\r\nPOST 3||abc", chunked);
 
                 Assert.StartsWith("HTTP/1.0 404", Ask(server.Port, "GET /missing HTTP/1.0\r\n\r\n"));
             }

@@ -221,8 +221,8 @@ namespace Alvotor.Sockets.TCP.HTTP.Server
             // Url-Decode and append RHS to any existing values
             DictionaryAppend(request.Headers, HttpUtility.UrlDecode(fab), HttpUtility.UrlDecode(msgLine.Trim()));
           }
-          // There may also be a body in the stream
-          if (request.ContentLength > 0)
+          // There may also be a body in the stream: of a given length, or chunked
+          if ((request.ContentLength > 0) || request.TransferEncoding.Equals("chunked", StringComparison.OrdinalIgnoreCase))
           {
             if (request.TransferEncoding.Equals("chunked", StringComparison.OrdinalIgnoreCase))
             {
