@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security.Cryptography;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
@@ -79,6 +80,7 @@ namespace DRADEREX.Tests.Sockets
             var server = new HttpServer { LocalEP = new IPEndPoint(IPAddress.Loopback, Net.FreePort()) };
             server.OnRequestAvailable += (HttpServer s, HttpServerRequest rq, HttpServerResponse rs, ref object user) =>
             {
+                if (rq.Uri == "/stream") rs.BodyStream = new CryptoStream(new MemoryStream(Ascii("stream")), new ToBase64Transform(), CryptoStreamMode.Read);
                 if (rq.Uri != "/echo") return;
                 rs.ContentType = "text/plain";
                 rs.ReadBodyFromString(rq.Method + " " + rq.GetArgumentAsString("a") + "|" + rq.GetArgumentAsString("b") + "|" + rq.GetArgumentAsString("c"));
@@ -97,6 +99,8 @@ namespace DRADEREX.Tests.Sockets
                 string chunked = Ask(server.Port, "POST /echo?a=3 HTTP/1.1\r\nContent-Type: application/x-www-form-urlencoded\r\nTransfer-Encoding: chunked\r\n\r\n5\r\nc=abc\r\n0\r\n\r\n");
                 Assert.EndsWith("\r\n\r\nPOST 3||abc", chunked);
 
+                // A body of unknown length ends with the connection, even on keep-alive.
+                Assert.EndsWith("\r\n\r\nc3RyZWFt", Ask(server.Port, "GET /stream HTTP/1.1\r\nConnection: keep-alive\r\n\r\n"));
                 Assert.StartsWith("HTTP/1.0 404", Ask(server.Port, "GET /missing HTTP/1.0\r\n\r\n"));
             }
             finally { server.Stop(); }

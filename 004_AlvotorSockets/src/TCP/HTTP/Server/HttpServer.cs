@@ -249,6 +249,8 @@ namespace Alvotor.Sockets.TCP.HTTP.Server
                         }
                     }
 
+                    // Writing the body resets ContentLength, so whether it had one is read first.
+                    bool lengthUnknown = response.ContentLength < 0;
                     try
                     {
                         this.Log("Returning HTTP response...", LogLevel.Normal);
@@ -270,7 +272,7 @@ namespace Alvotor.Sockets.TCP.HTTP.Server
                     {
                         closeConnection = false;
                     }
-                    if (response.ContentLength < 0)
+                    if (lengthUnknown)
                     {
                         closeConnection = true;
                     }
