@@ -284,7 +284,6 @@ namespace EltaTo.DRADEREX.MediaManager.Components
 					fetcher = MgrModel.Core.GetAgent_VideoList<T>(100, _all);
 					if (fetcher == null)
 						return;
-					_agentFetchList = fetcher;
 				}
 				catch
 				{
