@@ -203,17 +203,17 @@ namespace DRADEREX.Stubs
 			_server.SendEvent(VideoEvents[Array.IndexOf(TypeNames, item.GetType().Name), (int)action - 1], item.Guid.ToString());
 		}
 
-		/// <summary>A program changed: its own event, then its medium's and series' (their aggregates changed).</summary>
-		void ProgramEvent(VProgram program, MediaAction action)
+		/// <summary>A program changed: its own event, then its medium's and series' (and the series it left: their aggregates changed).</summary>
+		void ProgramEvent(VProgram program, MediaAction action, Guid oldSeries = default(Guid))
 		{
 			Event(program, action);
 			Event(MediumOf(program), MediaAction.Edited);
-			SeriesEvents(new[] { program });
+			SeriesEvents(new[] { program.Series, oldSeries });
 		}
 
-		void SeriesEvents(IEnumerable<VProgram> programs)
+		void SeriesEvents(IEnumerable<Guid> seriesGuids)
 		{
-			foreach (Guid guid in programs.Select(p => p.Series).Distinct())
+			foreach (Guid guid in seriesGuids.Distinct())
 			{
 				MediaItemWithArt series;
 				if (Items.TryGetValue(guid, out series))
@@ -254,8 +254,8 @@ namespace DRADEREX.Stubs
 				List<MediaItemWithArt> hits = Items.Values.Where(i => i.GetType().Name == type && Matches(i, query)).ToList();
 				var comparer = new KeyComparer();
 				IOrderedEnumerable<MediaItemWithArt> sorted = query.Ascending
-					? hits.OrderBy(i => SortKey(i, query.SortByField), comparer)
-					: hits.OrderByDescending(i => SortKey(i, query.SortByField), comparer);
+					? hits.OrderBy(i => SortKey(i, query.SortByField, true), comparer)
+					: hits.OrderByDescending(i => SortKey(i, query.SortByField, false), comparer);
 				List<MediaItemWithArt> all = sorted.ThenBy(i => Title(i, false), StringComparer.CurrentCultureIgnoreCase).ToList();
 				return new VideoPage { Items = Page(all, query.Offset, query.Count).Select(Clone).ToList(), Total = all.Count };
 			}
@@ -294,9 +294,10 @@ namespace DRADEREX.Stubs
 
 		/// <summary>
 		/// The value a list is sorted by: the item's property of that name, else its aggregate's ("" = the sort
-		/// title, AspectRatio = VideoAspectRatio); a field the item lacks sorts as null.
+		/// title, AspectRatio = VideoAspectRatio); a field the item lacks sorts as null. Never expiring
+		/// (MinValue) sorts last either way, as 003's CompareExpirationAscending/Descending do.
 		/// </summary>
-		static object SortKey(MediaItemWithArt item, string field)
+		static object SortKey(MediaItemWithArt item, string field, bool ascending)
 		{
 			if (string.IsNullOrEmpty(field))
 				return Title(item, false);
@@ -305,6 +306,8 @@ namespace DRADEREX.Stubs
 			if (field == "AspectRatio")
 				field = "VideoAspectRatio";
 			object value = Value(item, field) ?? Value(AggregateOf(item), field);
+			if (field == "Expires" && ascending && Equals(value, DateTime.MinValue))
+				return DateTime.MaxValue;
 			var date = value as ReleaseDate;
 			return date == null ? value : date.Year * 10000 + date.Month * 100 + date.Day;
 		}
@@ -369,9 +372,10 @@ namespace DRADEREX.Stubs
 				List<MediaItemWithArt> items = (guids ?? new List<Guid>()).Select(g => Find(itemType, g)).ToList();
 				foreach (MediaItemWithArt item in items)
 				{
+					Guid oldSeries = item is VProgram ? ((VProgram)item).Series : Guid.Empty;
 					Apply(item, changes);
 					if (item is VProgram)
-						ProgramEvent((VProgram)item, MediaAction.Edited);
+						ProgramEvent((VProgram)item, MediaAction.Edited, oldSeries);
 					else
 						Event(item, MediaAction.Edited);
 				}
@@ -444,7 +448,7 @@ namespace DRADEREX.Stubs
 					if (medium.Programs.Count == 0)
 						Items.Remove(medium.Guid);
 					Event(medium, medium.Programs.Count == 0 ? MediaAction.Removed : MediaAction.Edited);
-					SeriesEvents(programs);
+					SeriesEvents(programs.Select(p => p.Series));
 				}
 				Reaggregate();
 			}

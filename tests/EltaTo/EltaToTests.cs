@@ -118,6 +118,9 @@ namespace DRADEREX.Tests.EltaTo
             Assert.Equal(2, a.StarRatingCount);
             Assert.Equal(3.0, a.StarRatingAverage, 3);
             Assert.Equal(new[] { "Crime" }, a.CategoriesCommon);
+            programs[0].StarRating = 1;
+            series._Aggregate(programs);
+            Assert.Equal(2, series.Aggregate.StarRatingPeak);
 
             var medium = new VMedium("Box");
             var bundle = new VMediumBundle { Medium = medium, Programs = programs };

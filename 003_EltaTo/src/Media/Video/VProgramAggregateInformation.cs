@@ -166,6 +166,9 @@ namespace EltaTo.Media.Video
             this.ProgramCount = 0;
             this.StarRatingAverage = 0.0;
             this.StarRatingCount = 0;
+            this.StarRatingPeak = 0;
+            this.Any3D = false;
+            this.LastPlayedOn = DateTime.MinValue;
             this.CategoriesCommon = null;
             this.GenresCommon     = null;
             this.ActorsCommon     = null;
