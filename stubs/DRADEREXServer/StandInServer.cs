@@ -12,8 +12,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Description;
@@ -45,17 +43,17 @@ namespace DRADEREX.Stubs
 		/// <summary>The SNEBS serial number the stand-in announces itself with.</summary>
 		public string SwSerialNo { get; private set; }
 
-		/// <summary>settings.xml beside this assembly.</summary>
+		/// <summary>settings.xml beside this assembly (where it was loaded from, not a shadow copy).</summary>
 		public static string DefaultSettingsFile
 		{
-			get { return Path.Combine(Path.GetDirectoryName(typeof(StandInServer).Assembly.Location), "settings.xml"); }
+			get { return StubHttp.Beside(typeof(StandInServer), "settings.xml"); }
 		}
 
 		/// <summary>settingsFile null = DefaultSettingsFile; address null = 127.0.0.1; port -1 = NETPORT_AKEMI_SERVER_WCF, 0 = a free port.</summary>
 		public StandInServer(string settingsFile = null, string address = null, int port = -1)
 		{
 			Address = address ?? "127.0.0.1";
-			Port = port < 0 ? NetworkConstants.NETPORT_AKEMI_SERVER_WCF : port == 0 ? FreePort(Address) : port;
+			Port = port < 0 ? NetworkConstants.NETPORT_AKEMI_SERVER_WCF : port == 0 ? StubHttp.FreePort(Address) : port;
 			settingsFile = Path.GetFullPath(settingsFile ?? DefaultSettingsFile);
 			string folder = Path.GetDirectoryName(settingsFile);
 			XElement settings = XElement.Load(settingsFile);
@@ -63,15 +61,6 @@ namespace DRADEREX.Stubs
 			StorageFolders = settings.Elements("storage").Select(s => Path.Combine(folder, (string)s.Attribute("folder"))).ToList();
 			LibraryFile = Path.Combine(folder, (string)settings.Element("library").Attribute("file"));
 			SwSerialNo = "UAkemiStandIn-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-		}
-
-		static int FreePort(string address)
-		{
-			var probe = new TcpListener(IPAddress.Parse(address), 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			return port;
 		}
 
 		/// <summary>Loads the library, opens the services and starts announcing over SNEBS.</summary>

@@ -1,5 +1,5 @@
 /*
- * Part of the stand-ins in stubs/ (TmdbServer and DvdServer compile it in): the HTTP plumbing they
+ * Part of the stand-ins in stubs/ (TmdbServer, DvdServer and DRADEREXServer compile it in): the HTTP plumbing they
  * share. A listener on this machine answers each request with what the stand-in's lookup returns,
  * or 404 when it returns nothing; pictures are drawn on demand.
  */
@@ -21,12 +21,7 @@ namespace DRADEREX.Stubs
 		public static HttpListener Start(string host, ref int port, Func<HttpListenerRequest, Tuple<string, byte[]>> answer)
 		{
 			if (port == 0)
-			{
-				var probe = new TcpListener(IPAddress.Parse(host), 0);
-				probe.Start();
-				port = ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
-			}
+				port = FreePort(host);
 			var listener = new HttpListener();
 			listener.Prefixes.Add("http://" + host + ":" + port + "/");
 			listener.Start();
@@ -41,6 +36,16 @@ namespace DRADEREX.Stubs
 				}
 			}) { IsBackground = true }.Start();
 			return listener;
+		}
+
+		/// <summary>A port on host that nothing listens on now.</summary>
+		public static int FreePort(string host)
+		{
+			var probe = new TcpListener(IPAddress.Parse(host), 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
 		}
 
 		static void Reply(HttpListenerContext context, Func<HttpListenerRequest, Tuple<string, byte[]>> answer)

@@ -56,7 +56,7 @@ namespace DRADEREX.Tests.Client
             this.fixture = fixture;
             core = fixture.Core;
             storage = fixture.Folder.CreateSubdirectory("storage-" + Guid.NewGuid().ToString("N"));
-            server = new StandInServer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "settings.xml"), "127.0.0.1", 0) { StorageFolders = new List<string> { storage.FullName } };
+            server = new StandInServer(null, "127.0.0.1", 0) { StorageFolders = new List<string> { storage.FullName } };
             server.Start();
         }
 
