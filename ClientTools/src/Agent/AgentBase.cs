@@ -151,6 +151,11 @@ namespace EltaTo.DRADEREX.ClientTools.Agent
             return Call(ServerAddress.SvcEP_VideoEditor(), call);
         }
 
+        protected void Editor(Action<IVideoEditorContract> call)
+        {
+            Editor<object>(e => { call(e); return null; });
+        }
+
         protected R Storage<R>(Func<IStorageContract, R> call)
         {
             return Call(ServerAddress.SvcEP_Storage(), call);

@@ -58,7 +58,7 @@ namespace EltaTo.DRADEREX.ClientTools.Agent.Video.Editor
                 Exception error = null;
                 try
                 {
-                    Editor<object>(e => { call(e); return null; });
+                    Editor(call);
                 }
                 catch (Exception e)
                 {

@@ -15,13 +15,13 @@ namespace EltaTo.DRADEREX.ClientTools.Agent.Video.Import
 
         public void RefreshMedium(Guid mediumGuid)
         {
-            Editor<object>(e => { e.RefreshMedium(Credentials(), mediumGuid, false); return null; });
+            Editor(e => e.RefreshMedium(Credentials(), mediumGuid, false));
         }
 
         /// <summary>Refreshes the medium that holds the program.</summary>
         public void RefreshMediumViaProgram(Guid programGuid)
         {
-            Editor<object>(e => { e.RefreshMedium(Credentials(), programGuid, true); return null; });
+            Editor(e => e.RefreshMedium(Credentials(), programGuid, true));
         }
 
         protected override void NotifyCancelled()
