@@ -62,6 +62,12 @@ namespace DRADEREX.Stubs
 			get { lock (_lock) return Items.Count; }
 		}
 
+		/// <summary>How many series, mediums and programs the library holds (for the status pages).</summary>
+		internal string Counts()
+		{
+			lock (_lock) return string.Join(", ", TypeNames.Select(t => Items.Values.Count(i => i.GetType().Name == t) + " " + t));
+		}
+
 		#region Sign-in, checks, shared helpers
 
 		public bool SignIn(SessionID sessionID, string userName, string password)

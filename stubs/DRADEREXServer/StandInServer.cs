@@ -3,18 +3,24 @@
  * program that lets the manager's code run. It hosts the ClientTools WCF services (sign-in, video
  * browser, video editor, storage) on http://<address>:<port>/<ServiceNames.X>, checks users against its
  * settings file, keeps a small library (library.xml beside it) in memory and announces itself over
- * SNEBS as a media server so that the connect dialog offers it.
- *   mono DRADEREXServer.exe [address [port [settings.xml]]]   (defaults: 127.0.0.1, 5150, settings.xml beside the exe)
- * Tests start it in-process: new StandInServer(null, "127.0.0.1", 0) takes a free port (see Port); Users
+ * SNEBS as a media server so that the connect dialog offers it. Like the machine that hosts a media server,
+ * it also announces a License Agent under the same serial number (Manage Components lists those), and
+ * answers a plain status page (name, serial, address, library counts) on each one's service port + 1, on
+ * every address of the machine (Manage Components opens it at the address SNEBS reports).
+ *   mono DRADEREXServer.exe [address [port [settings.xml]]]   (defaults: 127.0.0.1, 5150, settings.xml beside the exe;
+ *   the License Agent announces port 5110)
+ * Tests start it in-process: new StandInServer(null, "127.0.0.1", 0) takes free ports (see Port, LicenseAgentPort); Users
  * and StorageFolders may be changed before Start.
  */
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Description;
+using System.Text;
 using System.Threading;
 using System.Xml.Linq;
 
@@ -29,11 +35,15 @@ namespace DRADEREX.Stubs
 	public class StandInServer : IDisposable
 	{
 		readonly List<ServiceHost> _hosts = new List<ServiceHost>();
-		SNEBSClient _snebs;
+		readonly List<HttpListener> _pages = new List<HttpListener>();
+		SNEBSClient _snebs, _licenseAgent;
+		MediaService _service;
 
 		public string Address { get; private set; }
 		/// <summary>The WCF port (a free one was picked when the constructor was given 0).</summary>
 		public int Port { get; private set; }
+		/// <summary>The License Agent's SNEBS service port (its status page answers on LicenseAgentPort + 1, the media server's on Port + 1).</summary>
+		public int LicenseAgentPort { get; private set; }
 		/// <summary>User name to password; sign-in and every call are checked against it.</summary>
 		public Dictionary<string, string> Users { get; set; }
 		/// <summary>The folders of the storage report and of Clean All Storage.</summary>
@@ -53,7 +63,8 @@ namespace DRADEREX.Stubs
 		public StandInServer(string settingsFile = null, string address = null, int port = -1)
 		{
 			Address = address ?? "127.0.0.1";
-			Port = port < 0 ? NetworkConstants.NETPORT_AKEMI_SERVER_WCF : port == 0 ? StubHttp.FreePort(Address) : port;
+			Port = port < 0 ? NetworkConstants.NETPORT_AKEMI_SERVER_WCF : port == 0 ? StubHttp.FreePort(Address, 4) : port;
+			LicenseAgentPort = port == 0 ? Port + 2 : NetworkConstants.NETPORT_IWS_LICENSE_AGENT_WCF;
 			settingsFile = Path.GetFullPath(settingsFile ?? DefaultSettingsFile);
 			string folder = Path.GetDirectoryName(settingsFile);
 			XElement settings = XElement.Load(settingsFile);
@@ -63,10 +74,10 @@ namespace DRADEREX.Stubs
 			SwSerialNo = "UAkemiStandIn-" + Guid.NewGuid().ToString("N").Substring(0, 8);
 		}
 
-		/// <summary>Loads the library, opens the services and starts announcing over SNEBS.</summary>
+		/// <summary>Loads the library, opens the services and status pages and starts announcing over SNEBS.</summary>
 		public void Start()
 		{
-			var service = new MediaService(this);
+			var service = _service = new MediaService(this);
 			LibraryData.Load(LibraryFile, service);
 			// One host a service: Mono hands every request on a port to the first endpoint of a host.
 			Open(service, typeof(MgrSignInContract), ServiceNames.SIGN_IN);
@@ -75,17 +86,29 @@ namespace DRADEREX.Stubs
 			Open(service, typeof(IStorageContract), ServiceNames.STORAGE);
 			Log("listening on http://" + Address + ":" + Port + "/ with " + service.ItemCount + " library items from " + LibraryFile);
 
-			_snebs = new SNEBSClient(SNEBSConstants.SNEBS_SERVICE_CLASS_MEDIASERVER, SNEBSConstants.SNEBS_SERVICE_ID_AKEMISERVER, Port);
-			_snebs.SwSerialNo = SwSerialNo;
+			_snebs = Announce(SNEBSConstants.SNEBS_SERVICE_CLASS_MEDIASERVER, SNEBSConstants.SNEBS_SERVICE_ID_AKEMISERVER, Port);
+			_licenseAgent = Announce(SNEBSConstants.SNEBS_SERVICE_CLASS_LICENSING, SNEBSConstants.SNEBS_SERVICE_ID_LICENSEAGENT, LicenseAgentPort);
+		}
+
+		/// <summary>Answers the service's status page on port + 1 of every address (SNEBS peers know it by its network
+		/// address) and announces the service over SNEBS under SwSerialNo.</summary>
+		SNEBSClient Announce(string svcClass, string svcID, int port)
+		{
+			int pagePort = port + 1;
+			_pages.Add(StubHttp.Start("*", ref pagePort, request => Tuple.Create("text/plain; charset=utf-8", Encoding.UTF8.GetBytes(
+				"Stand-in " + svcID + "\r\nSerial: " + SwSerialNo + "\r\nAddress: " + Address + ":" + port + "\r\nLibrary: " + _service.Counts() + "\r\n"))));
+			var snebs = new SNEBSClient(svcClass, svcID, port);
+			snebs.SwSerialNo = SwSerialNo;
 			try
 			{
-				_snebs.Start();
-				Log("announcing over SNEBS as " + SwSerialNo);
+				snebs.Start();
+				Log("announcing over SNEBS as " + svcID + " " + SwSerialNo + ", status page on port " + pagePort);
 			}
 			catch (Exception e)
 			{
 				Log("SNEBS not started (" + e.Message + "); the services run without events");
 			}
+			return snebs;
 		}
 
 		void Open(MediaService service, Type contract, string name)
@@ -99,9 +122,13 @@ namespace DRADEREX.Stubs
 
 		public void Stop()
 		{
-			if (_snebs != null)
-				_snebs.Dispose();
-			_snebs = null;
+			foreach (SNEBSClient snebs in new[] { _snebs, _licenseAgent })
+				if (snebs != null)
+					snebs.Dispose();
+			_snebs = _licenseAgent = null;
+			foreach (HttpListener page in _pages)
+				page.Close();
+			_pages.Clear();
 			foreach (ServiceHost host in _hosts)
 			{
 				try { host.Close(); }

@@ -38,14 +38,32 @@ namespace DRADEREX.Stubs
 			return listener;
 		}
 
-		/// <summary>A port on host that nothing listens on now.</summary>
-		public static int FreePort(string host)
+		/// <summary>A port on host that nothing listens on now, nor on the count - 1 ports after it.</summary>
+		public static int FreePort(string host, int count = 1)
 		{
-			var probe = new TcpListener(IPAddress.Parse(host), 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			return port;
+			while (true)
+			{
+				var probes = new TcpListener[count];
+				try
+				{
+					probes[0] = new TcpListener(IPAddress.Parse(host), 0);
+					probes[0].Start();
+					int port = ((IPEndPoint)probes[0].LocalEndpoint).Port;
+					for (int i = 1; i < count; i++)
+					{
+						probes[i] = new TcpListener(IPAddress.Parse(host), port + i);
+						probes[i].Start();
+					}
+					return port;
+				}
+				catch (SocketException) { }
+				finally
+				{
+					foreach (TcpListener probe in probes)
+						if (probe != null)
+							probe.Stop();
+				}
+			}
 		}
 
 		static void Reply(HttpListenerContext context, Func<HttpListenerRequest, Tuple<string, byte[]>> answer)

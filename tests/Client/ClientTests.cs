@@ -4,8 +4,11 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Reflection;
 using System.Threading;
 using Alvotor.Sockets;
+using Alvotor.Utilities;
 using DRADEREX.Stubs;
 using DRADEREX.Tests.Sockets;
 using EltaTo.DRADEREX.ClientTools.Agent.Storage;
@@ -15,6 +18,7 @@ using EltaTo.DRADEREX.MediaManager.Core.ExportTools;
 using EltaTo.Media.Generic;
 using EltaTo.Media.Video;
 using EltaTo.SNEBS;
+using EltaTo.SNEBS.DNS;
 using EltaTo.Storage;
 using Xunit;
 
@@ -392,6 +396,24 @@ namespace DRADEREX.Tests.Client
             Assert.True(Net.WaitFor(() => { lock (heard) return heard.Contains(SNEBSURI.VIDEO_PROGRAM_EDITED + " " + P(3)); }, 5000));
         }
 
+        // Job P30: Manage Components, through ManagerCore's SNEBSClient as the dialog uses it, lists the stand-in's License
+        // Agent, finds the media server of the same serial, and each one's status page answers on its service port + 1.
+        [Fact]
+        public void ManageComponentsListsLicenseAgentAndOpensStatusPages()
+        {
+            Assert.True(NicTool.GetAllUnicastIPAddressesIPv4(true, true, true).Any(ip => ip.ToString() == "10.99.0.1"),
+                "SNEBS tests run only inside the network namespace of run-tests.sh");
+            core.Start();
+            SNEBSClient snebs = core.SnebsClient;
+            Assert.True(Net.WaitFor(() => snebs.FindPeers(SNEBSConstants.SNEBS_SERVICE_ID_LICENSEAGENT).Any(p => p.SwSerialNo == server.SwSerialNo), 15000));
+            SNEBSPeer agent = snebs.FindPeer(server.SwSerialNo, SNEBSConstants.SNEBS_SERVICE_ID_LICENSEAGENT);
+            SNEBSPeer media = snebs.FindPeer(server.SwSerialNo, SNEBSConstants.SNEBS_SERVICE_ID_AKEMISERVER);
+            Assert.NotNull(media);
+            foreach (SNEBSPeer peer in new[] { agent, media })
+                using (var web = new WebClient())
+                    Assert.Contains(server.SwSerialNo, web.DownloadString("http://" + peer.IPAddress + ":" + (peer.SvcPort + 1) + "/"));
+        }
+
         // Jobs P5/P16/P20/P22 (the lists hear of local changes): each simulated medium and program event carries its own kind's URI.
         [Fact]
         public void SimulatedEventsCarryTheirKindsURI()
@@ -425,6 +447,18 @@ namespace DRADEREX.Tests.Client
             agent.Cancel();
             Thread.Sleep(1000);
             lock (events) Assert.Equal(new[] { "complete True" }, events);
+        }
+    }
+
+    public class ProgramAssemblyTests
+    {
+        // Job P4: the About dialog shows the program assembly's title, product, copyright and version (issue 11).
+        [Fact]
+        public void AboutDialogFindsTheProgramsTitleAndVersion()
+        {
+            var about = new AssemblyTool(Assembly.Load("EltaTo.DRADEREX.MediaManager"));
+            Assert.Equal(new[] { "Media Manager", "Media Manager", "1.0.0.0" }, new[] { about.Title, about.Product, about.Version });
+            Assert.Contains("Alvotor, LLC.", about.Copyright);
         }
     }
 }

@@ -121,6 +121,14 @@ namespace DRADEREX.Tests.EltaTo
             programs[0].StarRating = 1;
             series._Aggregate(programs);
             Assert.Equal(2, series.Aggregate.StarRatingPeak);
+            // An undated program leaves the earliest release date alone, in either order (issue 11).
+            var dated = Program("Dated", 1, new ReleaseDate(2001, 3), 0);
+            var undated = Program("Undated", 1, new ReleaseDate(0, 0, 0), 0);
+            foreach (var order in new[] { new List<VProgram> { dated, undated }, new List<VProgram> { undated, dated } })
+            {
+                series._Aggregate(order);
+                Assert.Equal("2001-03", series.Aggregate.ReleaseDate.ToString());
+            }
 
             var medium = new VMedium("Box");
             var bundle = new VMediumBundle { Medium = medium, Programs = programs };
@@ -160,6 +168,8 @@ namespace DRADEREX.Tests.EltaTo
                 AudienceRating.R, AudienceRating.TV14, AudienceRating.PG13, AudienceRating.PG, AudienceRating.G, AudienceRating.TVY7, AudienceRating.TVY };
             foreach (var r in ratings) Assert.Equal(r, AudienceRatingHelper.Parse(AudienceRatingHelper.ToPrettyString(r)));
             Assert.Equal(AudienceRating.PG, AudienceRatingHelper.Parse(5500));
+            Assert.Equal(new[] { "P", "NA", "XXX", "Adult" },
+                new[] { AudienceRating.P, AudienceRating.NA, AudienceRating.XXX, AudienceRating.Adult }.Select(AudienceRatingHelper.ToPrettyString));
             Assert.True(AudienceRatingHelper.canWeWatch(AudienceRating.G, AudienceRating.PG13, false));
             Assert.False(AudienceRatingHelper.canWeWatch(AudienceRating.R, AudienceRating.PG13, true));
             Assert.False(AudienceRatingHelper.canWeWatch(AudienceRating.NotRated, AudienceRating.PG13, false));

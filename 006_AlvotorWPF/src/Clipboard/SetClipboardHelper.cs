@@ -44,8 +44,10 @@ namespace Alvotor.WPF.Clipboard
             memoryStream.Seek(0, SeekOrigin.Begin);
             var bitmapImage = new BitmapImage();
             bitmapImage.BeginInit();
+            bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
             bitmapImage.StreamSource = memoryStream;
             bitmapImage.EndInit();
+            bitmapImage.Freeze();
             _image = bitmapImage;
         }
         // ------------------------------------------------------------------------------------------

@@ -159,6 +159,14 @@ namespace EltaTo.Media.Generic
                     return "TV-Y7";
                 case AudienceRating.TVY:
                     return "TV-Y";
+                case AudienceRating.P:
+                    return "P";
+                case AudienceRating.NA:
+                    return "NA";
+                case AudienceRating.XXX:
+                    return "XXX";
+                case AudienceRating.Adult:
+                    return "Adult";
                 default:
                     return "?";
             }

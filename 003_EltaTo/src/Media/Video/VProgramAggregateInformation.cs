@@ -194,7 +194,7 @@ namespace EltaTo.Media.Video
                 }
 
                 this.RunningTime += p.RunningTime;
-                if (p.ReleaseDate != null)
+                if (p.ReleaseDate != null && p.ReleaseDate.IsValid())
                 {
                     if (this.ReleaseDate.IsValid() == false) this.ReleaseDate = new ReleaseDate(p.ReleaseDate);
                     else if (p.ReleaseDate < this.ReleaseDate) this.ReleaseDate = new ReleaseDate(p.ReleaseDate);

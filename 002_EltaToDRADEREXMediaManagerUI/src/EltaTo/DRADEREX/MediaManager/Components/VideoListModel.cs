@@ -53,7 +53,7 @@ namespace EltaTo.DRADEREX.MediaManager.Components
 
 		public virtual void Dispose()
 		{
-			MgrModel.Core.OnSNEBSEvent -= _handleSNEBSMessage;
+			MgrModel.OnSNEBSEvent -= _handleSNEBSMessage;
 
 			if (_handleVSeriesEdited != null)
 				MgrModel.OnVSeriesEdited -= _handleVSeriesEdited;
