@@ -21,9 +21,14 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Dialogs
 
 		private void Window_Activated(object sender, EventArgs e)
 		{
+			string enteredAddress = txtIPAddress.Text;
 			PopulateServerAddresses();
+			if (!string.IsNullOrEmpty(enteredAddress))
+			{
+				txtIPAddress.Text = enteredAddress;
+			}
 			// Default to first in the list
-			if (txtIPAddress.Items.Count > 0)
+			else if (txtIPAddress.Items.Count > 0)
 			{
 				txtIPAddress.Text = txtIPAddress.Items[0].ToString();
 			}
