@@ -77,6 +77,7 @@ namespace EltaTo.DRADEREX.MediaManager.Components
             this.Core.OnConnected -= _handleOnConnected;
             this.Core.OnDisconnected -= _handleOnDisconnected;
             this.Core.OnSNEBSEvent -= _handleSNEBSMessage;
+            this.Core.CoverArtCache.OnCoverArtAvailable -= _handleCoverArtAvailable;
         }
 
         #region Core event handlers
