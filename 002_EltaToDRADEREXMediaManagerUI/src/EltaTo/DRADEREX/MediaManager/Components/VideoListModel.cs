@@ -283,13 +283,18 @@ namespace EltaTo.DRADEREX.MediaManager.Components
 				{
 					fetcher = MgrModel.Core.GetAgent_VideoList<T>(100, _all);
 					if (fetcher == null)
+					{
+						_fetchInProgress = false;
 						return;
+					}
 				}
 				catch
 				{
 					CancelFetch();
 					return;
 				}
+
+				_agentFetchList = fetcher;
 
 				// Hold the selected items so that we can reapply the selection when done...
 				fetcher.Context = selectedItemGuids;
@@ -356,13 +361,14 @@ namespace EltaTo.DRADEREX.MediaManager.Components
 			var fetcher = _agentFetchList as ListVideoAgent<T>;
 			if (fetcher != null)
 			{
-				fetcher.OnProgress -= null;
-				fetcher.OnComplete -= null;
+				fetcher.OnProgress -= agent_OnProgress;
+				fetcher.OnComplete -= agent_OnComplete;
 			}
 
 			if (_agentFetchList != null)
 				_agentFetchList.Cancel();
 			_agentFetchList = null;
+			_fetchInProgress = false;
 		}
 
 		//
