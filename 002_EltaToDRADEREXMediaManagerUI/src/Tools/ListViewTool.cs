@@ -20,7 +20,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Tools
 				if (content.Equals( col.Header as String )) return col;
 				gvcHeader = col.Header as GridViewColumnHeader;
 				if (gvcHeader == null) continue;
-				if (gvcHeader.Content.Equals( content )) {
+				if (gvcHeader.Content != null && gvcHeader.Content.Equals( content )) {
 					targetColumn = col;
 					return targetColumn;
 				}
@@ -43,7 +43,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Tools
 				if (content.Equals( col.Header as String )) col.Header = new GridViewColumnHeader { Content = content };
 				gvcHeader = col.Header as GridViewColumnHeader;
 				if (gvcHeader == null) continue;
-				if (gvcHeader.Content.Equals( content )) {
+				if (gvcHeader.Content != null && gvcHeader.Content.Equals( content )) {
 					header = gvcHeader;
 					targetColumn = col;
 					return targetColumn;
