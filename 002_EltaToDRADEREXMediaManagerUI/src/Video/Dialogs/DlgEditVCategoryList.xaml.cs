@@ -128,11 +128,11 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video.Dialogs
             for (int i = 1; i < lstItems.Items.Count; ++i)
             {
                 // found match?
-                if (lstItems.SelectedItems.Contains(lstItems.Items[i]))
+                if (lstItems.SelectedItems.Contains(lstItems.Items[i]) && !lstItems.SelectedItems.Contains(lstItems.Items[i - 1]))
                 {
                     // Runs top-down, so each selected row moves up one place. For [A,B,C] with B
                     // and C selected, the steps are [B,A,C] and then [B,C,A]. Index 0 has no place
-                    // above it, so it is never moved.
+                    // above it, so it is never moved, nor is a selected row directly below it.
                     _items.Move(i, i - 1);
                 }
             }
@@ -145,11 +145,11 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video.Dialogs
             for (int i = lstItems.Items.Count - 2; i >= 0; --i)
             {
                 // found match?
-                if (lstItems.SelectedItems.Contains(lstItems.Items[i]))
+                if (lstItems.SelectedItems.Contains(lstItems.Items[i]) && !lstItems.SelectedItems.Contains(lstItems.Items[i + 1]))
                 {
                     // Runs bottom-up for the same reason. For [A,B,C] with A and B selected, the
                     // steps are [A,C,B] and then [C,A,B]. The last row has no place below it, so
-                    // it is never moved.
+                    // it is never moved, nor is a selected row directly above it.
                     _items.Move(i, i + 1);
                 }
             }
