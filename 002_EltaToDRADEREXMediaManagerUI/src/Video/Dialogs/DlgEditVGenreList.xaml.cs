@@ -85,7 +85,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video.Dialogs
         {
             // Le premier index ne bougera pas
             for (int i = 1; i < lstItems.Items.Count; i++)
-                if (lstItems.SelectedItems.Contains(lstItems.Items[i]))
+                if (lstItems.SelectedItems.Contains(lstItems.Items[i]) && !lstItems.SelectedItems.Contains(lstItems.Items[i - 1]))
                     _items.Move(i, i - 1);
         }
 
@@ -93,7 +93,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video.Dialogs
         {
             // Le dernier index ne bougera pas
             for (int i = lstItems.Items.Count - 2; i >= 0; i--)
-                if (lstItems.SelectedItems.Contains(lstItems.Items[i]))
+                if (lstItems.SelectedItems.Contains(lstItems.Items[i]) && !lstItems.SelectedItems.Contains(lstItems.Items[i + 1]))
                     _items.Move(i, i + 1);
         }
 
