@@ -181,14 +181,16 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video.Dialogs
         private void puUp_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             for (int i = 1; i < lvItems.Items.Count; i++)
-                if (this.lvItems.SelectedItems.Contains(lvItems.Items[i]))
+                if (this.lvItems.SelectedItems.Contains(lvItems.Items[i])
+                    && !this.lvItems.SelectedItems.Contains(lvItems.Items[i - 1]))
                     _items.Move(i, i - 1);
         }
 
         private void puDown_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             for (int i = lvItems.Items.Count - 2; i >= 0; i--)
-                if (this.lvItems.SelectedItems.Contains(lvItems.Items[i]))
+                if (this.lvItems.SelectedItems.Contains(lvItems.Items[i])
+                    && !this.lvItems.SelectedItems.Contains(lvItems.Items[i + 1]))
                     _items.Move(i, i + 1);
         }
 
