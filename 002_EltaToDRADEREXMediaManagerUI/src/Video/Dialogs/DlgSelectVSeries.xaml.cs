@@ -60,7 +60,6 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video.Dialogs
         private void Model_OnFetchProgress(int percent, int count, int total)
         {
             this.pbarProgress.Value = percent;
-            Model.CancelFetch();
         }
 
         private void Model_OnFetchComplete()
