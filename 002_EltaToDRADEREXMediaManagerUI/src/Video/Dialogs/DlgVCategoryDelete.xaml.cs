@@ -44,7 +44,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video.Dialogs
 
         private void lstOldName_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
-            var item = this.lstOldName.SelectedItem.ToString();
+            var item = this.lstOldName.SelectedItem?.ToString();
             this.btnOK.IsEnabled = this.lstOldName.SelectedIndex > 0 &&
                 !MagicCategoryHelper.IsMagic(item);
         }
