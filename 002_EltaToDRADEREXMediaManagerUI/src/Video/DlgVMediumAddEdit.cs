@@ -78,13 +78,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
             this.MgrModel = mgrmodel;
             if (this.MgrModel != null)
             {
-                this.MgrModel.OnVMediumDeleted += delegate(Guid guid) {
-                    if (this.Medium == null) { return; }
-                    if (this.Medium.Guid.Equals(guid)) {
-                        // The medium was deleted, so close the dialog.
-                        this.Close();
-                    }
-                };
+                this.MgrModel.OnVMediumDeleted += this.MgrModel_OnVMediumDeleted;
             }
 
             this.coverArtViewer = new UI.Components.CoverArtViewer();
@@ -143,7 +137,16 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
         private void Window_Closed(object sender, EventArgs e)
         {
             this.MgrModel.OnCoverArtAvailable -= this._handlerCoverArtAvailable;
+            this.MgrModel.OnVMediumDeleted -= this.MgrModel_OnVMediumDeleted;
             this.CancelAgent();
+        }
+        private void MgrModel_OnVMediumDeleted(Guid guid)
+        {
+            if (this.Medium == null) { return; }
+            if (this.Medium.Guid.Equals(guid)) {
+                // The medium was deleted, so close the dialog.
+                this.Close();
+            }
         }
 
         ////////////////////////////////////////////////////////////////
@@ -392,13 +395,13 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
             lblGuid.Content = medium.Guid.ToString();
             lblVDBID.Content = medium.VDBID;
 
-            lblCreated.Content = medium.Created.ToString("yyyy/MM/dd hh:mm:ss");
+            lblCreated.Content = medium.Created.ToString("yyyy/MM/dd HH:mm:ss");
 
             if (medium.Edited == DateTime.MinValue) {
                 lblEdited.Content = "Never";
             }
             else {
-                lblEdited.Content = medium.Edited.ToString("yyyy/MM/dd hh:mm:ss");
+                lblEdited.Content = medium.Edited.ToString("yyyy/MM/dd HH:mm:ss");
             }
 
             if (medium.Expires == DateTime.MinValue) {
@@ -411,7 +414,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
                 lblLastPlayedOn.Content = "Never";
             }
             else {
-                lblLastPlayedOn.Content = medium.Aggregate.LastPlayedOn.ToString("yyyy/MM/dd hh:mm:ss");
+                lblLastPlayedOn.Content = medium.Aggregate.LastPlayedOn.ToString("yyyy/MM/dd HH:mm:ss");
             }
 
             this.cbxVisible.IsChecked = medium.Visible;
@@ -579,7 +582,14 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
                                           artStream, true, medium.AllowDelete, medium.AllowRefresh, null, // Item Edit
                                           medium.Title, medium.TitleDisplay, medium.Kind, medium.RegionIDs, medium.DiscNumber, medium.DiscSide, medium.DiscCount); // Operations
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    this._agent = null;
+                    Mouse.OverrideCursor = null;
+                    tabControl1.IsEnabled = true;
+                    btnOK.IsEnabled = true;
+                    System.Windows.MessageBox.Show("Unable to edit medium.\n(" + ex.Message + ")", "Video Medium Error", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+                }
             }
         }
 
