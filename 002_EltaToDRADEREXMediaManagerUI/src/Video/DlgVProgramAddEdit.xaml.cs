@@ -64,11 +64,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 
 			MgrModel = mgrmodel;
 			if (MgrModel != null)
-				MgrModel.OnVProgramDeleted += (guid) =>
-				{
-					if (Program == null) return;
-					if (Program.Guid.Equals(guid)) Close();
-				};
+				MgrModel.OnVProgramDeleted += MgrModel_OnVProgramDeleted;
 
 			coverArtViewer = new CoverArtViewer();
 			coverArtViewer.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
@@ -78,6 +74,12 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 			coverArtViewer.AddThumb(imageThumb);
 
 			tabCoverArt.Content = coverArtViewer;
+		}
+
+		private void MgrModel_OnVProgramDeleted(Guid guid)
+		{
+			if (Program == null) return;
+			if (Program.Guid.Equals(guid)) Close();
 		}
 
 		#endregion
@@ -185,6 +187,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 		private void Window_Closed(object sender, EventArgs e)
 		{
 			MgrModel.OnCoverArtAvailable -= _handlerCoverArtAvailable;
+			MgrModel.OnVProgramDeleted -= MgrModel_OnVProgramDeleted;
 			CancelAgent();
 		}
 
@@ -653,13 +656,13 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 
 			lblGuid.Content = program.Guid.ToString();
 			lblVDBID.Content = program.VDBID;
-			lblCreated.Content = program.Created.ToString("yyyy/MM/dd hh:mm:ss");
+			lblCreated.Content = program.Created.ToString("yyyy/MM/dd HH:mm:ss");
 			if (program.Edited == DateTime.MinValue) lblEdited.Content = "Never";
-			else lblEdited.Content = program.Edited.ToString("yyyy/MM/dd hh:mm:ss");
+			else lblEdited.Content = program.Edited.ToString("yyyy/MM/dd HH:mm:ss");
 			if (program.Expires == DateTime.MinValue) btnExpires.Content = "Never";
 			else btnExpires.Content = program.Expires.ToString("yyyy/MM/dd");
 			if (program.LastPlayedOn == DateTime.MinValue) lblLastPlayedOn.Content = "Never";
-			else lblLastPlayedOn.Content = program.LastPlayedOn.ToString("yyyy/MM/dd hh:mm:ss");
+			else lblLastPlayedOn.Content = program.LastPlayedOn.ToString("yyyy/MM/dd HH:mm:ss");
 			cbxVisible.SetBinding(CheckBox.IsCheckedProperty, MakeBindingTo(program, "Visible", BindingMode.Default, null));
 			cbxThreeD.SetBinding(CheckBox.IsCheckedProperty, MakeBindingTo(program, "ThreeD", BindingMode.Default, null));
 			cbxAllowDelete.SetBinding(CheckBox.IsCheckedProperty, MakeBindingTo(program, "AllowDelete", BindingMode.Default, null));
@@ -896,8 +899,15 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
     					);
     				}
 				}
-				catch
+				catch (Exception ex)
 				{
+					Mouse.OverrideCursor = null;
+					tabControl1.IsEnabled = true;
+					btnOK.IsEnabled = true;
+					if (Op == Operation.Add)
+						MessageBox.Show("Unable to add program.\n(" + ex.Message + ")", "Video Program Error", MessageBoxButton.OK, MessageBoxImage.Error);
+					else
+						MessageBox.Show("Unable to edit program.\n(" + ex.Message + ")", "Video Program Error", MessageBoxButton.OK, MessageBoxImage.Error);
 				}
 		}
 
