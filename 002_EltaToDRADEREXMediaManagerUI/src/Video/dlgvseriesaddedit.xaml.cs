@@ -84,18 +84,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
             this.MgrModel = mgrmodel;
             if (this.MgrModel != null)
             {
-                this.MgrModel.OnVSeriesDeleted += delegate(Guid guid)
-                {
-                    if (this.Series == null)
-                    {
-                        return;
-                    }
-                    if (this.Series.Guid.Equals(guid))
-                    {
-                        this.Close();
-                    }
-                    return;
-                };
+                this.MgrModel.OnVSeriesDeleted += MgrModel_OnVSeriesDeleted;
             }
 
             this.coverArtViewer = new CoverArtViewer();
@@ -103,6 +92,19 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
             this.coverArtViewer.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
             this.coverArtViewer.AddThumb(this.imageThumb);
             this.tabCoverArt.Content = this.coverArtViewer;
+        }
+
+        private void MgrModel_OnVSeriesDeleted(Guid guid)
+        {
+            if (this.Series == null)
+            {
+                return;
+            }
+            if (this.Series.Guid.Equals(guid))
+            {
+                this.Close();
+            }
+            return;
         }
 
 
@@ -165,6 +167,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
         private void Window_Closed(object sender, EventArgs e)
         {
             this.MgrModel.OnCoverArtAvailable -= this._handlerCoverArtAvailable; // Unregister
+            this.MgrModel.OnVSeriesDeleted -= MgrModel_OnVSeriesDeleted;
             CancelAgent();
         }
 
@@ -239,7 +242,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
             }
             else
             {
-                binding = new Binding(path);
+                binding = new Binding(path) { Mode = mode };
             }
             binding.Source = target;
             return binding;
@@ -259,22 +262,22 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
             }
 
             // Basic.
-            this.txtTitleDisplay.SetBinding(TextBox.TextProperty, MakeBindingToSeries(series, "TitleDisplay"));
-            this.txtTitleSort.SetBinding(TextBox.TextProperty, MakeBindingToSeries(series, "Title"));
-            this.txtDescription.SetBinding(TextBox.TextProperty, MakeBindingToSeries(series, "Description"));
-            this.txtDescriptionSource.SetBinding(TextBox.TextProperty, MakeBindingToSeries(series, "DescriptionSource"));
+            this.txtTitleDisplay.SetBinding(TextBox.TextProperty, MakeBindingToSeries(series, "TitleDisplay", BindingMode.OneWay));
+            this.txtTitleSort.SetBinding(TextBox.TextProperty, MakeBindingToSeries(series, "Title", BindingMode.OneWay));
+            this.txtDescription.SetBinding(TextBox.TextProperty, MakeBindingToSeries(series, "Description", BindingMode.OneWay));
+            this.txtDescriptionSource.SetBinding(TextBox.TextProperty, MakeBindingToSeries(series, "DescriptionSource", BindingMode.OneWay));
 
             // Extended.
             this.lblGuid.Content = series.Guid.ToString();
             this.lblVDBID.Content = series.VDBID;
-            this.lblCreated.Content = series.Created.ToString("yyyy/MM/dd hh:mm:ss");
+            this.lblCreated.Content = series.Created.ToString("yyyy/MM/dd HH:mm:ss");
             if (series.Edited == System.DateTime.MinValue)
             {
                 this.lblEdited.Content = "Never";
             }
             else
             {
-                this.lblEdited.Content = series.Edited.ToString("yyyy/MM/dd hh:mm:ss");
+                this.lblEdited.Content = series.Edited.ToString("yyyy/MM/dd HH:mm:ss");
             }
             if (series.Expires == System.DateTime.MinValue)
             {
@@ -290,7 +293,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
             }
             else
             {
-                this.lblLastPlayedOn.Content = series.Aggregate.LastPlayedOn.ToString("yyyy/MM/dd hh:mm:ss");
+                this.lblLastPlayedOn.Content = series.Aggregate.LastPlayedOn.ToString("yyyy/MM/dd HH:mm:ss");
             }
             this.cbxVisible.IsChecked = series.Visible;
             this.cbxAllowDelete.SetBinding(CheckBox.IsCheckedProperty, MakeBindingToSeries(series, "AllowDelete"));
@@ -470,8 +473,13 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
                         this._agent.StartEdit(guids, null, artStream, true, allowDelete, allowRefresh, null, titleSort, titleDisplay, description, descriptionSource);
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    _agent = null;
+                    Mouse.OverrideCursor = null;
+                    tabControl1.IsEnabled = true;
+                    btnOK.IsEnabled = true;
+                    MessageBox.Show((Op == Operation.Add ? "Unable to add series." : "Unable to edit series.") + "\n(" + ex.Message + ")", "Video Series Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
         }
