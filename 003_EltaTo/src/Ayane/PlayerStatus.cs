@@ -510,7 +510,10 @@ namespace EltaTo.Ayane
         /// <returns>A deep-clone of the current PlayerStatus object.</returns>
         public PlayerStatus DeepClone()
         {
-            return ((PlayerStatus)this.MemberwiseClone());
+            PlayerStatus clone = (PlayerStatus)this.MemberwiseClone();
+            clone._eventLocker = new Object();
+            clone._onPropertyChanged = null;
+            return (clone);
         }
         #endregion IDeepCloneable<PlayerStatus> Conformance
 
@@ -601,6 +604,7 @@ namespace EltaTo.Ayane
                 {
                     double doubleValue = Double.Parse(data);
                     playerStatus.TransportSpeed = doubleValue;
+                    changedSomething = true;
                 }
                 catch { }
             }
