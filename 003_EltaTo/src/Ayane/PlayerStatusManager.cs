@@ -32,6 +32,9 @@ namespace EltaTo.Ayane {
 						// Try to receive SWSerialNo
 						Byte[] buffIn = new Byte[10240];
 						int intBytesIn = tcpClient.Client.Receive( buffIn, System.Net.Sockets.SocketFlags.None );
+						if( intBytesIn <= 0 ) {
+							break;
+						}
 
 						// Get Client's response stream
 						NetworkStream stream = tcpClient.GetStream();
@@ -270,6 +273,9 @@ namespace EltaTo.Ayane {
 
 		public void Start( int port, string address = "0.0.0.0" ) {
 			Stop();
+			if( _thread != null ) {
+				_thread.Join();
+			}
 
 			_tcpServer.Address	= address;
 			_tcpServer.Port		= port;
