@@ -23,7 +23,6 @@ namespace EltaTo.Config {
 			if( tmpInfo.Exists ) {
 				try {
 					tmpInfo.CopyTo( fileInfo.FullName, true );
-					tmpInfo.Delete();
 				}
 				catch( Exception e ) {
 					if( oldInfo.Exists ) {
@@ -31,6 +30,7 @@ namespace EltaTo.Config {
 					}
 					throw e;
 				}
+				tmpInfo.Delete();
 			}
 		}
 
@@ -51,7 +51,7 @@ namespace EltaTo.Config {
 				}
 			}
 
-			using( FileStream stream = new FileStream( readInfo.FullName, FileMode.Open ) ) {
+			using( FileStream stream = new FileStream( readInfo.FullName, FileMode.Open, FileAccess.Read, FileShare.Read ) ) {
 				RobustConfigurationSerializer serializer = new RobustConfigurationSerializer( typeof( T ) );
 				return (T) serializer.Deserialize( stream );
 			}
