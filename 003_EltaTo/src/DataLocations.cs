@@ -17,7 +17,7 @@ namespace EltaTo	{
 				return new DirectoryInfo( System.Environment.GetFolderPath( System.Environment.SpecialFolder.CommonApplicationData ) + subFolder );
 			}
 
-			return new DirectoryInfo( Path.DirectorySeparatorChar + "usr" + Path.DirectorySeparatorChar );
+			return new DirectoryInfo( Path.DirectorySeparatorChar + "usr" + Path.DirectorySeparatorChar + subFolder );
 		}
 
 		private static DirectoryInfo UserSpecific() {
@@ -33,7 +33,7 @@ namespace EltaTo	{
 				return new DirectoryInfo( System.Environment.GetFolderPath( System.Environment.SpecialFolder.ApplicationData ) + subFolder );
 			}
 
-			return new DirectoryInfo( "~" + Path.DirectorySeparatorChar );
+			return new DirectoryInfo( System.Environment.GetFolderPath( System.Environment.SpecialFolder.Personal ) + subFolder );
 		}
 
 
