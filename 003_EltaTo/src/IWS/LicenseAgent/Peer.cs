@@ -77,7 +77,7 @@ namespace EltaTo.IWS.LicenseAgent
 				throw new Exception( "No MAC address for peer" );
 			}
 
-			if( MacAddresses == null ) {
+			if( MacAddresses.Count == 0 ) {
 				throw new Exception( "No MAC addresses for peer" );
 			}
 
