@@ -42,7 +42,9 @@ namespace EltaTo.Media.Generic
             if (compare.Contains("UR"))
                 return AudienceRating.Unrated;
 
-            if (compare.Contains("R"))
+            var grade = compare.Replace("RATED", "").Trim();
+
+            if (grade.Contains("R"))
                 return AudienceRating.R;
 
             if (compare.Contains("PG"))
@@ -51,7 +53,7 @@ namespace EltaTo.Media.Generic
             if (compare.Contains("G"))
                 return AudienceRating.G;
 
-            return audienceRating.TryParse(AudienceRating.Unrated, true);
+            return grade.TryParse(AudienceRating.Unrated, true);
         }
 
         public static AudienceRating Parse(int audienceRating)
