@@ -154,11 +154,11 @@ namespace EltaTo.Media.Generic
 
             sb.Append(ToString());
             sb.Append(" C:");
-            sb.Append(Created.ToString("yyyy/MM/dd hh:mm:ss.fff", null));
+            sb.Append(Created.ToString("yyyy/MM/dd HH:mm:ss.fff", null));
             sb.Append(" E:");
-            sb.Append(Edited.ToString("yyyy/MM/dd hh:mm:ss.fff", null));
+            sb.Append(Edited.ToString("yyyy/MM/dd HH:mm:ss.fff", null));
             sb.Append(" X:");
-            sb.Append(Expires.ToString("yyyy/MM/dd hh:mm:ss.fff", null));
+            sb.Append(Expires.ToString("yyyy/MM/dd HH:mm:ss.fff", null));
             sb.Append(" V:");
             if (Visible) {
                 sb.Append("  V:True");
@@ -175,7 +175,10 @@ namespace EltaTo.Media.Generic
 
         public MediaItem DeepClone()
         {
-            return (MediaItem) MemberwiseClone();
+            var clone = (MediaItem) MemberwiseClone();
+            clone._onPropertyChanged = null;
+            clone._eventLocker = new object();
+            return clone;
         }
 
         #endregion
