@@ -132,7 +132,8 @@ public class ReleaseDate: IComparable<ReleaseDate> {
 
     /// <summary>
     /// Splits the trimmed text and assigns the year, month and day from the first three pieces in
-    /// that order, so the month rule in the Month setter runs before the day is set. Extra pieces
+    /// that order, so the month rule in the Month setter runs before the day is set, and the day is
+    /// set only when a month is known. Extra pieces
     /// are ignored, and a piece that is not a number leaves its part at 0.
     /// </summary>
     private void Parse(string aDate) {
@@ -152,7 +153,7 @@ public class ReleaseDate: IComparable<ReleaseDate> {
             SetMonth(lParts[1]);
         }
 
-        if (lParts.Length > 2) {
+        if ((lParts.Length > 2) && (Month > 0)) {
             SetDay(lParts[2]);
         }
     }
