@@ -114,11 +114,11 @@ namespace EltaTo.Media.Video.Bookmarks
         {
             if (x == null)
             {
-                return 0;
+                return (y == null) ? 0 : -1;
             }
             if (y == null)
             {
-                return 0;
+                return 1;
             }
             if (x.Title < y.Title)
             {
