@@ -91,7 +91,7 @@ namespace EltaTo.Media.Video
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Kind.GetHashCode() ^ (Identifier == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(Identifier));
         }
 
         #endregion
