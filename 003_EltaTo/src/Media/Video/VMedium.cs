@@ -431,6 +431,15 @@ namespace EltaTo.Media.Video
                 }
             }
 
+            value._discIds = new List<DiscIdentifier>();
+            if (this._discIds != null)
+            {
+                foreach (var d in this._discIds)
+                {
+                    value._discIds.Add(d);
+                }
+            }
+
             value._aggregate = this._aggregate.DeepClone();
 
             return value;
