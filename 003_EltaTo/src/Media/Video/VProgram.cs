@@ -395,7 +395,7 @@ namespace EltaTo.Media.Video
         public string Plot
         {   // Property part
             get { return _plot; }
-            set { _plot = ""; }
+            set { _plot = value ?? ""; }
         }
 
         /// <summary>
@@ -437,7 +437,7 @@ namespace EltaTo.Media.Video
         public string Review
         {   // Property part
             get { return _review; }
-            set { _review = ""; }
+            set { _review = value ?? ""; }
         }
 
         /// <summary>
