@@ -23,7 +23,7 @@ namespace EltaTo.Storage
 
         public static string[] AKEMI_MEDIA_AUDIO_EXTENSIONSEX = { "wav", "mp3", "flac", "wma", "aac", "afolder" };
 
-        public static string[] AKEMI_MEDIA_IMAGE_EXTENSIONSEX = { "png", "jpg", "gif", "bmp", "ifolder" };
+        public static string[] AKEMI_MEDIA_IMAGE_EXTENSIONSEX = { "png", "jpg", "jpeg", "gif", "bmp", "ifolder" };
 
         public static string[] AKEMI_MEDIA_VIDEO_EXTENSIONSEX = { "dvd", "iso", "udf", "mp4", "mkv", "divx", "hdmov", "wmv", "mov", "mpeg", "avi", "vfolder" };
 
