@@ -96,6 +96,16 @@ namespace EltaTo.Storage
                                .SafeSubstring(0, pos + 1);
             }
 
+            DeduceKind(new StreamingContext());
+
+            return;
+        }
+
+        // Kind is not serialized, so it is deduced again from the extension after deserializing.
+        [OnDeserialized]
+        private void
+        DeduceKind(StreamingContext context)
+        {
             if (FileExtensions.IsExtensionIn(Extension, FileExtensions.AKEMI_MEDIA_AUDIO_EXTENSIONSEX))
             {
                 Kind = MediaKind.Audio;
@@ -108,8 +118,6 @@ namespace EltaTo.Storage
             {
                 Kind = MediaKind.Video;
             }
-
-            return;
         }
         #endregion
 
