@@ -206,7 +206,7 @@ namespace EltaTo.Storage
             // The device count follows " on ", giving for example "on 3 devices".
             if (storeCount <= 0)
             {
-                description.Append(" NO devices");
+                description.Append("NO devices");
             }
             else if (storeCount > 1)
             {
@@ -215,7 +215,7 @@ namespace EltaTo.Storage
             }
             else
             {
-                description.Append(" 1 device");
+                description.Append("1 device");
             }
             
             
