@@ -139,7 +139,7 @@ namespace EltaTo
         /// <returns></returns>
         public static string StrU_SanatizeString_RemoveBracketContents(string value)
         {
-            string value2 = System.Text.RegularExpressions.Regex.Replace(value, @"\[([^)]*)\]", "");
+            string value2 = System.Text.RegularExpressions.Regex.Replace(value, @"\[([^\]]*)\]", "");
             // Remove orphaned left
             int pos = value2.IndexOf("[");
             if (pos >= 0)
@@ -177,7 +177,7 @@ namespace EltaTo
         /// <returns></returns>
         public static string StrU_SanatizeString_RemoveCurlyBracesContents(string value)
         {
-            string value2 = System.Text.RegularExpressions.Regex.Replace(value, @"{([^)]*)}", "");
+            string value2 = System.Text.RegularExpressions.Regex.Replace(value, @"{([^}]*)}", "");
             // Remove orphaned left
             int pos = value2.IndexOf("{");
             if (pos >= 0)
