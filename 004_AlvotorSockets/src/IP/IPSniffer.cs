@@ -27,7 +27,7 @@ namespace Alvotor.Sockets.IP {
                 if(Active == true) {
                     throw new Exception("Cannot set address while active.");
                 }
-                if(value == IPAddress.Any) {
+                if(System.Net.IPAddress.Any.Equals(value)) {
                     throw new ArgumentException(@"Cannot set address to ""Any"".");
                 }
                 _localIP = value;
@@ -107,10 +107,10 @@ namespace Alvotor.Sockets.IP {
             if(IPAddress == null) {
                 throw new ArgumentNullException("IPAddress");
             }
-            else if(IPAddress == System.Net.IPAddress.None) {
+            else if(System.Net.IPAddress.None.Equals(IPAddress)) {
                 throw new ArgumentException(@"IP Address cannot ne ""None""");
             }
-            else if(IPAddress == System.Net.IPAddress.Any) {
+            else if(System.Net.IPAddress.Any.Equals(IPAddress)) {
                 throw new ArgumentException(@"IP Address cannot ne ""Any""");
             }
             
@@ -139,6 +139,10 @@ namespace Alvotor.Sockets.IP {
             }
             catch(SocketException ex) {
                 Log("Unable to listen on " + IPAddress.ToString() + " (" + ex.Message + ")", LogLevel.Error);
+                if(_socket != null) {
+                    _socket.Close();
+                }
+                _socket = null;
                 throw ex;
             }
         }
@@ -167,7 +171,7 @@ namespace Alvotor.Sockets.IP {
             }
             _socket = null;
 
-            Log("Stopped listening on " + IPAddress.ToString());
+            Log("Stopped listening on " + IPAddress);
         }
 
         protected Thread _reader;
@@ -179,12 +183,15 @@ namespace Alvotor.Sockets.IP {
             Socket capturingSocket = (Socket)obj;
 
             try {
-                while(_reader != null) {
+                while(_reader == Thread.CurrentThread) {
                     byte[] payload = new byte[10240];    // Don't use MTU size to determine buffer size. Just use "Max" theoretical size?
                     // Use blocking call on a separate thread...
                     capturingSocket.Receive(payload, 0, payload.Length, SocketFlags.None);
                     Console.WriteLine("Received packet");
                 }
+            }
+            catch(ObjectDisposedException) {
+                // Socket was closed by Stop.
             }
             catch(SocketException) {
                 Log("Stopped listening on " + IPAddress.ToString());
