@@ -63,10 +63,6 @@ namespace Alvotor.Sockets {
                         continue;
                     }
                     IPAddress ipAddress = unicastAddress.Address;
-                    if(Platform.GetOS() == Platform.OS.Windows) {
-                        // Windows byte order is incorrectly reversed.
-                        ipAddress = ReverseIPAddress(unicastAddress.Address);
-                    }
 
                     if(excludeLoopback == true && IPAddress.IsLoopback(ipAddress)) {
                         continue;
