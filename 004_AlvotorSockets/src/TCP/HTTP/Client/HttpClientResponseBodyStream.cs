@@ -285,10 +285,14 @@ namespace Alvotor.Sockets.TCP.HTTP.Client
                     return 0;
                 }
                 // Reading stops once the running total reaches Limit; until then the caller's size
-                // is passed through unchanged.
+                // is capped at the bytes left in the body.
                 if (this.BytesReadTotal >= this.Limit)
                 {
                     return 0;
+                }
+                if (size > this.Limit - this.BytesReadTotal)
+                {
+                    size = (int)(this.Limit - this.BytesReadTotal);
                 }
                 int count = _ns.Read(buffer, offset, size);
                 this.IncBytesReadTotal(count);
@@ -315,6 +319,10 @@ namespace Alvotor.Sockets.TCP.HTTP.Client
                     return -1;
                 }
                 int count = _ns.ReadByte();
+                if (count < 0)
+                {
+                    return -1;
+                }
                 this.IncBytesReadTotal(1);
                 this.IncBytesReadInChunk(1);
 
@@ -521,7 +529,7 @@ namespace Alvotor.Sockets.TCP.HTTP.Client
         private long ReadChunkHeader(out string extension)
         {
             string line = StreamReaderTool.ReadLine(this._ns, "\r\n");
-            string size = line.Pop(" ", out line, StringComparison.Ordinal).Trim();
+            string size = line.Pop(";", out line, StringComparison.Ordinal).Trim();
             extension = line.Trim();
             long sizeLong = long.Parse(size, NumberStyles.AllowHexSpecifier);
             return sizeLong;
@@ -540,7 +548,7 @@ namespace Alvotor.Sockets.TCP.HTTP.Client
         }
         /// <summary>
         /// Reads trailer lines until the first empty line, which ends the message. Each non-empty
-        /// line is split at the colon and appended as a URL-decoded, trimmed name and value.
+        /// line is split at the colon and appended as a trimmed name and value.
         /// </summary>
         private void ReadMessageFooter()
         {
@@ -552,11 +560,12 @@ namespace Alvotor.Sockets.TCP.HTTP.Client
                 {
                     // The text before the colon becomes the header name, and the remainder becomes
                     // the value.
-                    string name = header.Pop(":", out header, StringComparison.Ordinal);
+                    string value;
+                    string name = header.Pop(":", out value, StringComparison.Ordinal);
 
                     HttpMessageBase.DictionaryAppend(this._response.Headers,
-                        HttpUtility.UrlDecode(name.Trim()),
-                        HttpUtility.UrlDecode(header.Trim())
+                        name.Trim(),
+                        value.Trim()
                         );
                 }
             } while (header != "");
