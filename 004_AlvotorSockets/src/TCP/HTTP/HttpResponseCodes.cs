@@ -1,7 +1,7 @@
 /*
  * Holds one process-wide table mapping numeric HTTP status codes to reason phrases. The static
  * constructor fills it once with the standard 1xx to 5xx codes, and callers can extend it at run
- * time. GetMessage looks a code up and falls back to "Unknown"; SetMessage adds a new entry. The
+ * time. GetMessage looks a code up and falls back to "Unknown"; SetMessage adds or replaces an entry. The
  * table is a plain static Dictionary shared by every caller.
  */
 using System.Collections.Generic;
@@ -98,9 +98,8 @@ namespace Alvotor.Sockets.TCP.HTTP
         /// <param name="responseMsg">String message for the response code.</param>
         public static void SetMessage(int responseCode, string responseMsg)
         {
-            // Dictionary.Add throws ArgumentException for a code that already exists. So this only
-            // adds new codes and cannot replace a built-in phrase such as the one for 404.
-            _responses.Add(responseCode, responseMsg);
+            // The indexer adds a new code or replaces an existing phrase, such as the one for 404.
+            _responses[responseCode] = responseMsg;
         }
 	}
 }
