@@ -175,6 +175,9 @@ namespace Alvotor.Sockets.TCP.HTTP.Server
       if (BytesReadTotal >= Limit)
         return 0;
 
+      if (size > (Limit - BytesReadTotal))
+        size = (int) (Limit - BytesReadTotal);
+
       int bytes = _ns.Read(buffer, offset, size);
       IncBytesReadTotal(bytes);
       return bytes;
@@ -193,6 +196,8 @@ namespace Alvotor.Sockets.TCP.HTTP.Server
           return -1;
 
         int bt = _ns.ReadByte();
+        if (bt == -1)
+          return -1;
 
         IncBytesReadTotal(1);
         IncBytesReadInChunk(1);
@@ -346,6 +351,9 @@ namespace Alvotor.Sockets.TCP.HTTP.Server
       string chunkPart = StreamReaderTool.ReadLine(_ns, "\r\n");
       // The size of the chunk is the non-white-space characters before
       // the first white-space character, or the extension
+      int extStart = chunkPart.IndexOf(';');
+      if (extStart >= 0)
+        chunkPart = chunkPart.Insert(extStart, " ");
       string lenPart = chunkPart.Pop(" ", out chunkPart).Trim();
       extension = chunkPart.Trim();
       return Int64.Parse(lenPart, NumberStyles.AllowHexSpecifier);
@@ -365,8 +373,11 @@ namespace Alvotor.Sockets.TCP.HTTP.Server
       {
         chunkPart = StreamReaderTool.ReadLine(_ns, "\r\n");
         if (_request != null && !String.IsNullOrEmpty(chunkPart))
-          HttpMessageBase.DictionaryAppend(_request.Headers, HttpUtility.UrlDecode(chunkPart.Pop(":", out chunkPart).Trim()),
-            HttpUtility.UrlDecode(chunkPart.Trim()));
+        {
+          string headerValue;
+          HttpMessageBase.DictionaryAppend(_request.Headers, chunkPart.Pop(":", out headerValue).Trim(),
+            headerValue.Trim());
+        }
       } while (chunkPart != "");
     }
   }
