@@ -151,6 +151,8 @@ namespace Alvotor.Sockets.TCP.HTTP.Server
 
       // First, the head
       byte[] buffer = Encoding.ASCII.GetBytes(FabricateMessageHead(response));
+      try
+      {
       stream.Write(buffer, 0, buffer.Length);
       // Now send over the body
       if (response.BodyStream != null)
@@ -174,6 +176,12 @@ namespace Alvotor.Sockets.TCP.HTTP.Server
         }
         response.BodyStream = null;
         stream.Flush();
+      }
+      }
+      finally
+      {
+        if (response.BodyStream != null)
+          response.BodyStream = null;
       }
     }
   }
