@@ -137,7 +137,7 @@ namespace Alvotor.Sockets.TCP
             set { _sslCertificate = value; }
         }
 
-        private SslProtocols _sslProtocol = SslProtocols.Tls;
+        private SslProtocols _sslProtocol = SslProtocols.Tls | SslProtocols.Tls11 | SslProtocols.Tls12;
         /// <summary>
         /// Gets or sets the SSL protocols to use for HTTPS connection.
         /// </summary>
@@ -253,9 +253,13 @@ namespace Alvotor.Sockets.TCP
 
             if (onConnectionAvailable != null)
             {
-                // Runs on the pool thread that picked up the client. The base class never closes
-                // the client, so closing it is left to the handlers.
+                // Runs on the pool thread that picked up the client. When handlers exist, closing
+                // the client is left to them.
                 onConnectionAvailable(this, tcpClient);
+            }
+            else
+            {
+                tcpClient.Close();
             }
         }
 
@@ -487,7 +491,7 @@ namespace Alvotor.Sockets.TCP
             {
                 // _reader is checked before each accept. After Stop, the pending accept fails and
                 // the loop exits through the catch below.
-                while (_reader != null)
+                while (_reader == Thread.CurrentThread)
                 {
                     // Each accepted client goes to a thread-pool work item, so the accept loop
                     // never waits for a request to finish.
@@ -501,7 +505,12 @@ namespace Alvotor.Sockets.TCP
             catch (SocketException)
             {
                 // Any SocketException, including the one caused by Stop, is logged as a normal
-                // stop. Other exception types are not caught here.
+                // stop.
+                this.Log("Stopped listening on " + this.LocalEP.ToString(), LogLevel.Normal);
+            }
+            catch (InvalidOperationException)
+            {
+                // Accepting on a listener that was already stopped also ends the loop.
                 this.Log("Stopped listening on " + this.LocalEP.ToString(), LogLevel.Normal);
             }
         }
