@@ -486,6 +486,11 @@ namespace Alvotor.Sockets.UDP
             catch (SocketException ex)
             {
                 Log("Unable to listen on " + LocalEP.ToString() + " (" + ex.Message + ")", LogLevel.Error);
+                if (_socket != null)
+                {
+                    _socket.Close();
+                }
+                _socket = null;
                 throw ex;
             }
         }
@@ -542,7 +547,7 @@ namespace Alvotor.Sockets.UDP
             try
             {
                 // Stay in the loop while intitial server didn't resetted its isListening state.
-                while(_reader != null)
+                while(_reader == Thread.CurrentThread)
                 {
                     var reader = new IPEndPoint(IPAddress.Any, 0);
                     byte[] bytes = new byte[2048];
@@ -551,6 +556,10 @@ namespace Alvotor.Sockets.UDP
                 }
             }
             catch (SocketException)
+            {
+                Log("Stopped listening on " + LocalEP.ToString());
+            }
+            catch (ObjectDisposedException)
             {
                 Log("Stopped listening on " + LocalEP.ToString());
             }
