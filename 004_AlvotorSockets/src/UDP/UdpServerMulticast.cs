@@ -73,6 +73,7 @@ namespace Alvotor.Sockets.UDP {
 				_socket.Client.Bind(LocalEP);
 			} catch (SocketException exception) {
 				Log("Unable to listen on " + LocalEP.ToString() + " or join " + Group.ToString(), Alvotor.Logging.LogLevel.Critical);
+				Stop();
 				throw exception;
 			}
 
@@ -87,6 +88,7 @@ namespace Alvotor.Sockets.UDP {
 					JoinGroup(GroupIP, addr);
 				}
 			} else {
+				_boundAddresses = null;
 				JoinGroup(GroupIP, LocalEP.Address);
 			}
 
@@ -138,6 +140,7 @@ namespace Alvotor.Sockets.UDP {
 				int numberSent = 0;
 				foreach (IPAddress addr in _boundAddresses) {
 					Socket sender = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+					try {
 					sender.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 
 					sender.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastTimeToLive, TimeToLive);
@@ -148,7 +151,9 @@ namespace Alvotor.Sockets.UDP {
 
 					numberSent += sender.SendTo(udpMessage.Data, dest);
 
-					sender.Close();
+					} finally {
+						sender.Close();
+					}
 				}
 
 				return numberSent.SafeDivide(_boundAddresses.Length, 0);
