@@ -459,7 +459,10 @@ namespace Alvotor.Sockets.Utilities
                 // Socket.NetTcpClient.HttpRequest2.ContentType property returns the entire boundary we need
                 // to extract the boundary code from it.
                 int pos = boundary.IndexOf("boundary=");
-                boundary = boundary.SafeSubstring(pos + 9, boundary.Length, "");
+                if (pos > -1)
+                {
+                    boundary = boundary.SafeSubstring(pos + 9, boundary.Length, "").Trim().Trim('"');
+                }
             }
 
             const string crlf = "\r\n";
@@ -480,7 +483,7 @@ namespace Alvotor.Sockets.Utilities
             while (stream.Position < stream.Length)
             {
                 // Reading headers until an empty line is encountered
-                var headers = new Dictionary<string, string>();
+                var headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                 do
                 {
                     tmpString = StreamReaderTool.ReadLine(stream, crlf);
@@ -703,10 +706,10 @@ namespace Alvotor.Sockets.Utilities
             var sb = new StringBuilder();
             foreach (var line in bodyStrings)
             {
-                sb.Append(line);
+                sb.Append(line).Append("\r\n");
             }
             
-            return sb.ToString();
+            return sb.ToString(0, sb.Length - 2);
         }
         #endregion
     }
