@@ -82,6 +82,12 @@ namespace Alvotor.Sockets.Utilities
                 if (b == -1)
                 {
                     // End of stream reached without finding the terminator.
+                    // Write the bytes still held in the window.
+                    while (bytes.Count > 0)
+                    {
+                        dest.WriteByte(bytes.Dequeue());
+                    }
+
                     return false;
                 }
                 
