@@ -41,7 +41,7 @@ namespace Alvotor.Utilities.Extensions
             int count = 0;
             foreach (T item in source)
             {
-                if (builder.Length > 0)
+                if (builder.Length > 0 && (includeElipsis || limit <= 0 || count < limit))
                     builder.Append(separator);
 
                 count++;
