@@ -81,7 +81,7 @@ namespace Alvotor.Utilities.Extensions
 
             foreach (string value in source)
             {
-                if (value.Equals(item, comparison))
+                if (string.Equals(value, item, comparison))
                     return true;
             }
 
