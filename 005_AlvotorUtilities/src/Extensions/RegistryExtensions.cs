@@ -102,6 +102,9 @@ namespace Alvotor.Utilities.Extensions
                 if (oString.Equals("1", StringComparison.OrdinalIgnoreCase))
                     return true;
 
+                if (oString.Equals("0", StringComparison.OrdinalIgnoreCase))
+                    return false;
+
                 return bool.Parse(oString);
             }
             catch
@@ -136,14 +139,14 @@ namespace Alvotor.Utilities.Extensions
                 return defaultValue;
 
             if (result is int)
-                return (((int)result & mask) > 0);
+                return (((int)result & mask) != 0);
 
             string oString = result.ToString();
 
             try
             {
                 int value = int.Parse(oString);
-                return ((value & mask) > 0);
+                return ((value & mask) != 0);
             }
             catch
             {
