@@ -23,8 +23,9 @@ namespace Alvotor.Utilities.Extensions
             try
             {
                 dest.Write(src.GetBuffer(), (int)src.Position, (int)(src.Length - src.Position));
+                src.Position = src.Length;
             }
-            catch
+            catch (UnauthorizedAccessException)
             {
                 //we got an exception when we tried to use GetBuffer
                 //this can happen when MemoryStream was created from 
@@ -42,8 +43,11 @@ namespace Alvotor.Utilities.Extensions
                 int length = (int)(src.Length - src.Position) + pos;
                 dest.SetLength(length);
 
-                while (pos < length)
-                    pos += src.Read(dest.GetBuffer(), pos, length - pos);
+                int read;
+                while (pos < length && (read = src.Read(dest.GetBuffer(), pos, length - pos)) > 0)
+                    pos += read;
+                dest.SetLength(pos);
+                dest.Position = pos;
             }
             else
                 src.CopyTo(dest as Stream);
