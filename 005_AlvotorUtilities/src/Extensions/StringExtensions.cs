@@ -328,8 +328,8 @@ namespace Alvotor.Utilities.Extensions
         {
             //Make sure the string is at least 2 characters long ... pad with 0's on left
             hex = "00" + hex;
-            //Use just the first 2 characters ... we don't want any little bastard making us overflow our buffer
-            hex = hex.SafeSubstring(0, 2);
+            //Use just the last 2 characters ... we don't want any little bastard making us overflow our buffer
+            hex = hex.SafeSubstring(hex.Length - 2, 2);
 
             //The first hex char needs to be multiplied by 16 (offset 4 bits)
             byte byte1 = (byte)(HexToDecimal(hex[0]) * 16);
@@ -392,7 +392,7 @@ namespace Alvotor.Utilities.Extensions
         {
             int retVal;
 
-            if (int.TryParse(source.Trim(), out retVal))
+            if (int.TryParse((source ?? "").Trim(), out retVal))
                 return retVal;
             else
                 return @default;
