@@ -13,7 +13,7 @@ namespace Alvotor.Utilities.Extensions
         /// <returns>Easy to read text of the time</returns>
         public static string ToEasyString(this TimeSpan source)
         {
-            int hours   = source.Hours;
+            int hours   = (int)source.TotalHours;
             int minutes = source.Minutes;
             int seconds = source.Seconds;
 
