@@ -323,7 +323,7 @@ namespace Alvotor.Utilities.INI {
 
             _encode = GetFileEncoding(_file);
 
-            using (var reader = File.OpenText()) {
+            using (var reader = new System.IO.StreamReader(File.FullName, _encode)) {
                 Read(reader);
             }
         }
@@ -345,7 +345,7 @@ namespace Alvotor.Utilities.INI {
                     // This is a section heading.
                     if (line.StartsWith("[") && line.EndsWith("]")) {
                         sectionName = line.Substring(1, line.Length - 2);
-                        _data.Add(sectionName, new Dictionary<string, string>());
+                        if (!_data.ContainsKey(sectionName)) _data.Add(sectionName, new Dictionary<string, string>());
                         continue;
                     }
 
@@ -356,7 +356,7 @@ namespace Alvotor.Utilities.INI {
                     if (line.Contains("=")) {
                         string[] parts = line.Split("=".ToCharArray(), 2);
                         if (parts.Count() == 2) {
-                            _data[sectionName].Add(parts[0], parts[1]);
+                            _data[sectionName][parts[0]] = parts[1];
                         }
                     }
                 }
@@ -436,9 +436,9 @@ namespace Alvotor.Utilities.INI {
             if (buffer[0] == 0xef && buffer[1] == 0xbb && buffer[2] == 0xbf)
                 encode = System.Text.Encoding.UTF8;
             else if (buffer[0] == 0xfe && buffer[1] == 0xff)
-                encode = System.Text.Encoding.Unicode;
+                encode = System.Text.Encoding.BigEndianUnicode;
             else if (buffer[0] == 0 && buffer[1] == 0 && buffer[2] == 0xfe && buffer[3] == 0xff)
-                encode = System.Text.Encoding.UTF32;
+                encode = new System.Text.UTF32Encoding(true, true);
             else if (buffer[0] == 0x2b && buffer[1] == 0x2f && buffer[2] == 0x76)
                 encode = System.Text.Encoding.UTF7;
 
