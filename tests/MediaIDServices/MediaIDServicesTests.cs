@@ -129,15 +129,15 @@ namespace DRADEREX.Tests.MediaIDServices
             }
         }
 
-        // Job L5.19: an unknown DVD ID completes with no disc, no cover and no error (the agent swallows the 404).
+        // Job L5.19: an unknown DVD ID completes with no disc and no cover, and reports the server's 404.
         [Fact]
-        public void L5_19_UnknownDvdIdCompletesEmpty()
+        public void L5_19_UnknownDvdIdReportsTheError()
         {
             Image cover;
             Exception error;
             Assert.Null(Fetch("FFFFFFFFFFFFFFFF", out cover, out error));
             Assert.Null(cover);
-            Assert.Null(error);
+            Assert.IsType<WebException>(error);
         }
     }
 }

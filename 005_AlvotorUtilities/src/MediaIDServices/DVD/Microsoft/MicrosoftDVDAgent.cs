@@ -215,13 +215,11 @@ namespace Alvotor.Utilities.MediaIDServices.DVD.Microsoft
         return;
       }
       e.Result   = null;
-      MicrosoftDVDDisc disc = null;
-      try
+      MicrosoftDVDDisc disc = MicrosoftDVDTool.FetchDisc(argument, ConnectTimeout, ReadTimeout);
+      if (_worker.CancellationPending)
       {
-        disc = MicrosoftDVDTool.FetchDisc(argument, ConnectTimeout, ReadTimeout);
-      }
-      catch
-      {
+        e.Cancel = true;
+        return;
       }
       Image image = null;
       if (disc != null)
