@@ -55,7 +55,7 @@ namespace DRADEREX.Tests.Utilities
             Assert.Equal("A B", TextTool.RawTitle_Clean("A R2 B"));
             Assert.Equal("Widescreen", TextTool.RawTitle_GetAspectRatio("ALIEN [WS]"));
             Assert.Equal("Standard", TextTool.RawTitle_GetAspectRatio("ALIEN P&S"));
-            Assert.Equal("Lord Rings ", TextTool.RawTitle_GetKeywords("The Lord of the Rings [FS]"));
+            Assert.Equal("Lord Rings", TextTool.RawTitle_GetKeywords("The Lord of the Rings [FS]"));
             Assert.Equal("2009-05-19", TextTool.FormatReleaseDate(" 2009  05 19"));
             Assert.Equal(2009, TextTool.ExtractReleaseYear("2009-05-19"));
             Assert.Equal(19, TextTool.ExtractReleaseDay("2009-05-19"));

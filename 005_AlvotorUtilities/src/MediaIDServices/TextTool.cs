@@ -75,7 +75,7 @@ namespace Alvotor.Utilities.MediaIDServices
                     }
                 }
             }
-            return System.Text.RegularExpressions.Regex.Replace(modifiedText.ToString(), "\\s+", " ");
+            return System.Text.RegularExpressions.Regex.Replace(modifiedText.ToString(), "\\s+", " ").TrimEnd(' ');
 
         }
 
