@@ -269,7 +269,7 @@ namespace Alvotor.WPF.Internationalization
 
                     MessageBox.Show(
                         string.Format(L("Language Template saved to {0}"), file.FullName),
-                        L("Success"), MessageBoxButton.OK, MessageBoxImage.Hand);
+                        L("Success"), MessageBoxButton.OK, MessageBoxImage.Information);
                 }
                 catch (Exception)
                 {
@@ -328,8 +328,9 @@ namespace Alvotor.WPF.Internationalization
 
                 this.DialogResult = true;
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, L("Error"), MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
 
