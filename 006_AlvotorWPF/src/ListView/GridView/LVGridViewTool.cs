@@ -33,7 +33,7 @@ namespace Alvotor.WPF.ListView.GridView
             }
             double headerHeight = 16;
             var gridView = lv.View as System.Windows.Controls.GridView;
-            if (gridView != null)
+            if (gridView != null && gridView.Columns.Count > 0)
             {
                 var gridViewColumnHeader = gridView.Columns[0].Header as GridViewColumnHeader;
                 if (gridViewColumnHeader != null)
