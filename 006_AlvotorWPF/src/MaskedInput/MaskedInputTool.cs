@@ -52,7 +52,7 @@ namespace Alvotor.WPF.MaskedInput
             get { return _mask; }
             set
             {
-                if (!_mask.Equals(value))
+                if (!String.Equals(_mask, value))
                 {
                     _mask = value;
                     Provider = null;
@@ -205,8 +205,12 @@ namespace Alvotor.WPF.MaskedInput
                 if (e.Key == Key.Back)
                 {
                     int selectionStart = Target.SelectionStart - 1;
-                    if (selectionStart >= 0)
-                        Target.SelectionStart = selectionStart;
+                    if (selectionStart < 0)
+                    {
+                        e.Handled = true;
+                        return;
+                    }
+                    Target.SelectionStart = selectionStart;
                 }
                 Provider.RemoveAt(Target.SelectionStart);
                 ApplyText();
