@@ -19,14 +19,12 @@ namespace Alvotor.WPF.RichText {
                         richTextBox.Document.Blocks.Add(p);
                     } else {
                         TextPointer curCaret = richTextBox.CaretPosition;
-                        Block block = richTextBox.Document.Blocks.Where(x => (x.ContentStart.CompareTo(curCaret) == -1)
-                                                                          && (x.ContentEnd.CompareTo(curCaret) == 1)).FirstOrDefault();
+                        Block block = richTextBox.Document.Blocks.Where(x => (x.ContentStart.CompareTo(curCaret) <= 0)
+                                                                          && (x.ContentEnd.CompareTo(curCaret) >= 0)).FirstOrDefault();
                         if (block is Paragraph) {
-                            Paragraph p = block as Paragraph;
-                            Run r = new Run();
+                            Run r = new Run(String.Empty, curCaret);
                             r.FontFamily = new FontFamily(value);
-                            p.Inlines.Add(r);
-                            richTextBox.CaretPosition = r.ElementStart;
+                            richTextBox.CaretPosition = r.ContentStart;
                         }
                     }
                 } else {
@@ -49,14 +47,12 @@ namespace Alvotor.WPF.RichText {
                         richTextBox.Document.Blocks.Add(p);
                     } else {
                         TextPointer curCaret = richTextBox.CaretPosition;
-                        Block block = richTextBox.Document.Blocks.Where(x => (x.ContentStart.CompareTo(curCaret) == -1)
-                                                                          && (x.ContentEnd.CompareTo(curCaret) == 1)).FirstOrDefault();
+                        Block block = richTextBox.Document.Blocks.Where(x => (x.ContentStart.CompareTo(curCaret) <= 0)
+                                                                          && (x.ContentEnd.CompareTo(curCaret) >= 0)).FirstOrDefault();
                         if (block is Paragraph) {
-                            Paragraph p = block as Paragraph;
-                            Run r = new Run();
+                            Run r = new Run(String.Empty, curCaret);
                             r.FontSize = value;
-                            p.Inlines.Add(r);
-                            richTextBox.CaretPosition = r.ElementStart;
+                            richTextBox.CaretPosition = r.ContentStart;
                         }
                     }
                 } else {
@@ -78,14 +74,12 @@ namespace Alvotor.WPF.RichText {
                         richTextBox.Document.Blocks.Add(p);
                     } else {
                         TextPointer curCaret = richTextBox.CaretPosition;
-                        Block block = richTextBox.Document.Blocks.Where(x => (x.ContentStart.CompareTo(curCaret) == -1)
-                                                                          && (x.ContentEnd.CompareTo(curCaret) == 1)).FirstOrDefault();
+                        Block block = richTextBox.Document.Blocks.Where(x => (x.ContentStart.CompareTo(curCaret) <= 0)
+                                                                          && (x.ContentEnd.CompareTo(curCaret) >= 0)).FirstOrDefault();
                         if (block is Paragraph) {
-                            Paragraph p = block as Paragraph;
-                            Run r = new Run();
+                            Run r = new Run(String.Empty, curCaret);
                             r.Foreground = new SolidColorBrush(value);
-                            p.Inlines.Add(r);
-                            richTextBox.CaretPosition = r.ElementStart;
+                            richTextBox.CaretPosition = r.ContentStart;
                         }
                     }
                 } else {
