@@ -12,7 +12,7 @@ namespace Alvotor.WPF.RichText {
             if (scrollViewer == null) throw new ArgumentNullException("scrollViewer");
             if (!(scrollViewer is RichTextBox) &&
                 !(scrollViewer is FlowDocumentScrollViewer)) {
-                throw new ArgumentNullException("scrollViewer must be RichTextBox or FlowDocumentScrollViewer");
+                throw new ArgumentException("scrollViewer must be RichTextBox or FlowDocumentScrollViewer", "scrollViewer");
             }
             Viewer=scrollViewer;
         }
