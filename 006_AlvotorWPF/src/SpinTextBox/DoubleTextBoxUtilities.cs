@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using System.Globalization;
 using Alvotor.Utilities.Extensions;
 
 namespace Alvotor.WPF.SpinTextBox
@@ -81,7 +82,8 @@ namespace Alvotor.WPF.SpinTextBox
             if (string.IsNullOrWhiteSpace(decimalPart))
                 decimalPart = "0";
 
-            if (double.TryParse(wholePart + "." + decimalPart, out value))
+            if (double.TryParse(wholePart + "." + decimalPart, NumberStyles.Float | NumberStyles.AllowThousands,
+                CultureInfo.InvariantCulture, out value))
             {
                 // we have a good value
                 if (minValue < maxValue)
