@@ -185,9 +185,9 @@ namespace Alvotor.WPF
             if (Window == null)
                 return;
 
-            if (WindowTop >= 0)
+            if (WindowTop != -1)
                 Window.Top = WindowTop;
-            if (WindowLeft >= 0)
+            if (WindowLeft != -1)
                 Window.Left = WindowLeft;
             if (WindowWidth > 0)
                 Window.Width = WindowWidth;
@@ -258,11 +258,11 @@ namespace Alvotor.WPF
                 WindowLeft = SystemParameters.VirtualScreenWidth - WindowWidth;
             }
 
-            if ( WindowTop < -1)
-                WindowTop = 0;
+            if ( WindowTop < -1 && WindowTop < SystemParameters.VirtualScreenTop)
+                WindowTop = SystemParameters.VirtualScreenTop;
 
-            if ( WindowLeft < -1)
-                WindowLeft = 0;
+            if ( WindowLeft < -1 && WindowLeft < SystemParameters.VirtualScreenLeft)
+                WindowLeft = SystemParameters.VirtualScreenLeft;
         }
         #endregion
     }
