@@ -213,16 +213,25 @@ namespace EltaTo.IWS.Common.Database
             sb.Append(Port);
             sb.Append(";");
             sb.Append("User ID=");
-            sb.Append(UserName);
+            sb.Append(QuoteValue(UserName));
             sb.Append(";");
             sb.Append("Password=");
-            sb.Append(Password);
+            sb.Append(QuoteValue(Password));
             sb.Append(";");
             sb.Append("Database=");
             sb.Append(Database);
             sb.Append(";");
 
             return sb.ToString();
+        }
+
+        private static String QuoteValue(String value)
+        {
+            if (value.IndexOfAny(new char[] { ';', '=', '\'', '"' }) < 0 && value.Trim() == value)
+            {
+                return value;
+            }
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
     }
 
