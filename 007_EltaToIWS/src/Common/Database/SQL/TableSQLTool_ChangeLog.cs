@@ -167,9 +167,9 @@ namespace EltaTo.IWS.Common.Database.SQL
             builder.Append("TG_RELNAME, ");
 
             // record ID
-            if (recordGUID.ToUpper().Contains("NEW."))
+            if (recordGUID.ToUpper().Contains("NEW.") || recordGUID.ToUpper().Contains("OLD."))
             {
-                // this is the new data
+                // this is from the row data
                 builder.Append(recordGUID);
             }
             else
