@@ -5,6 +5,8 @@ using System.Text;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
+using System.Globalization;
+using System.Security.Cryptography;
 using Alvotor.Utilities.Database.SQL;
 using EltaTo.IWS.Common.Database.Data;
 
@@ -164,10 +166,17 @@ using EltaTo.IWS.Common.Database.Data;
 		// INSERT/UPDATE/DELETE ____________________________________________
 
 		public static string Insert (CustomerRecord customer,
-			string password = "password")
+			string password = null)
 		{
 			if (customer == null) {
 				throw new ArgumentNullException("customer");
+			}
+			if (password == null) {
+				byte[] bytes = new byte [16];
+				using (RandomNumberGenerator rng = RandomNumberGenerator.Create ()) {
+					rng.GetBytes (bytes);
+				}
+				password = Convert.ToBase64String (bytes);
 			}
 			if (String.IsNullOrEmpty (customer.Id)) {
 				throw new ArgumentNullException("customer.Id");
@@ -561,7 +570,8 @@ using EltaTo.IWS.Common.Database.Data;
 				if (!String.IsNullOrEmpty (service)) {
 					sb.Append (service);
 					sb.Append ("=");
-					sb.Append (services [service].ToString ("yyyy/MM/dd"));
+					sb.Append (services [service].ToString ("yyyy/MM/dd",
+						CultureInfo.InvariantCulture));
 					sb.Append ("\n");
 				}
 			}
@@ -579,8 +589,10 @@ using EltaTo.IWS.Common.Database.Data;
 				if (parts.Count () == 2) {
 					string service = parts [0].ToLower ();
 					try {
-						DateTime dt = DateTime.ParseExact (parts [1],
-							              "yyyy/MM/dd", null);
+						string date = new string (parts [1].Select (c =>
+							char.IsDigit (c) ? c : '/').ToArray ());
+						DateTime dt = DateTime.ParseExact (date,
+							              "yyyy/MM/dd", CultureInfo.InvariantCulture);
 						if (!String.IsNullOrEmpty (service) &&
 							!dict.ContainsKey (service)) {
 							dict.Add (service, dt);
