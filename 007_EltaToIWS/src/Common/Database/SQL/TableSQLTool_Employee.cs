@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Security.Cryptography;
 using Alvotor.Utilities.Database.SQL;
 using EltaTo.IWS.Common.Database.Data;
 
@@ -100,7 +101,7 @@ namespace EltaTo.IWS.Common.Database.SQL
 
         }
 
-        public static String Insert(EmployeeRecord employee, String password = "password")
+        public static String Insert(EmployeeRecord employee, String password = null)
         {
 
             if (employee == null)
@@ -110,6 +111,15 @@ namespace EltaTo.IWS.Common.Database.SQL
             if (String.IsNullOrEmpty(employee.Id))
             {
                 throw new ArgumentNullException("employee.Id");
+            }
+            if (password == null)
+            {
+                byte[] bytes = new byte[16];
+                using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+                {
+                    rng.GetBytes(bytes);
+                }
+                password = Convert.ToBase64String(bytes);
             }
             if (String.IsNullOrEmpty(password))
             {
