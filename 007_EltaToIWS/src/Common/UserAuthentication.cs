@@ -47,15 +47,17 @@ namespace EltaTo.IWS.Common
             lock (this._initialTokens)
             {
                 DateTime now = DateTime.Now;
-                RandomNumberGenerator generator = RandomNumberGenerator.Create();
                 byte[] buffer = new byte[32];
                 string key;
-                do
+                using (RandomNumberGenerator generator = RandomNumberGenerator.Create())
                 {
-                    generator.GetBytes(buffer);
-                    key = BitConverter.ToString(buffer).Replace("-", "").ToUpper();
+                    do
+                    {
+                        generator.GetBytes(buffer);
+                        key = BitConverter.ToString(buffer).Replace("-", "").ToUpper();
+                    }
+                    while (this._initialTokens.ContainsKey(key: key));
                 }
-                while (this._initialTokens.ContainsKey(key: key));
                 this._initialTokens.Add(key: key, value: now);
                 return key;
             }
