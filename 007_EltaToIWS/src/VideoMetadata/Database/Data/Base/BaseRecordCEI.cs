@@ -39,7 +39,7 @@ namespace EltaTo.IWS.VideoMetadata.Database.Data.Base
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Id.GetHashCode();
         }
 
         #endregion
