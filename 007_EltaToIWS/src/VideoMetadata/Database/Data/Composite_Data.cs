@@ -184,12 +184,11 @@ namespace EltaTo.IWS.VideoMetadata.Database.Data
             set { _discAspectRatio = value; }
         }
 
-        private long _programId;
         [DataMember]
-        public long ProgramId
+        public new long ProgramId
         {
-            get { return _programId; }
-            set { _programId = value; }
+            get { return base.ProgramId; }
+            set { base.ProgramId = value; }
         }
 
         private string _programTitle = "";
