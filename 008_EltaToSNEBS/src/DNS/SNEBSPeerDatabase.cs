@@ -424,21 +424,19 @@ namespace EltaTo.SNEBS.DNS
 		/// </summary>
 		public void Clear()
 		{
+			List<SNEBSPeer> removedRecords;
 			lock (_records)
 			{
-				// OnLeave is raised for each entry while _records is still locked, so these
-				// handlers run under that lock. The dictionary is emptied only after all handlers
-				// return.
-				foreach (string key in _records.Keys)
-				{
-					SNEBSPeer record = null;
-					if (_records.TryGetValue(key, out record) == true)
-					{
-						NotifyOnLeave(record);
-					}
-				}
+				// The entries are copied and the dictionary is emptied under the lock. OnLeave is
+				// raised for each copied entry after the lock is released.
+				removedRecords = new List<SNEBSPeer>(_records.Values);
 
 				_records.Clear();
+			}
+
+			foreach (SNEBSPeer record in removedRecords)
+			{
+				NotifyOnLeave(record);
 			}
 
 			Log("Removed all records", LogLevel.Normal);
