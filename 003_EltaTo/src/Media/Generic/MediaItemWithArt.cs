@@ -34,7 +34,9 @@ namespace EltaTo.Media.Generic
 
         public new MediaItemWithArt DeepClone()
         {
-            return (MediaItemWithArt) MemberwiseClone();
+            var clone = (MediaItemWithArt) MemberwiseClone();
+            clone._onPropertyChanged = null;
+            return clone;
         }
 
         #endregion

@@ -421,6 +421,7 @@ namespace EltaTo.Media.Video
         public VMedium DeepClone()
         {
             VMedium value = (VMedium) this.MemberwiseClone();
+            value._onPropertyChanged = null;
 
             value._programs = new List<Guid>();
             if (this._programs != null)

@@ -997,6 +997,7 @@ namespace EltaTo.Media.Video
         public VProgram DeepClone()
         {
             VProgram clone = (VProgram)this.MemberwiseClone();
+            clone._onPropertyChanged = null;
 
             clone._categories = new List<CategoryInSomething>();
             if (this._categories != null)

@@ -165,6 +165,7 @@ namespace EltaTo.Media.Video
         public VSeries DeepClone()
         {
             VSeries v = (VSeries)this.MemberwiseClone();
+            v._onPropertyChanged = null;
 
             //DateTime = value copy so don't need extra handling
             v._aggregate = this._aggregate.DeepClone();
