@@ -21,7 +21,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.ValueConverters
 			if (date == DateTime.MinValue) {
 				return "Never";
 			}
-			return date.ToString( "yyyy/MM/dd hh:mm:ss" );
+			return date.ToString( "yyyy/MM/dd HH:mm:ss" );
 		}
 
 		public object ConvertBack( object value, Type targetType, object parameter, System.Globalization.CultureInfo culture ) {
