@@ -405,10 +405,10 @@ namespace DRADEREX.Tests.Client
                 "SNEBS tests run only inside the network namespace of run-tests.sh");
             core.Start();
             SNEBSClient snebs = core.SnebsClient;
-            Assert.True(Net.WaitFor(() => snebs.FindPeers(SNEBSConstants.SNEBS_SERVICE_ID_LICENSEAGENT).Any(p => p.SwSerialNo == server.SwSerialNo), 15000));
+            Assert.True(Net.WaitFor(() => snebs.FindPeers(SNEBSConstants.SNEBS_SERVICE_ID_LICENSEAGENT).Any(p => p.SwSerialNo == server.SwSerialNo)
+                && snebs.FindPeer(server.SwSerialNo, SNEBSConstants.SNEBS_SERVICE_ID_AKEMISERVER) != null, 15000));
             SNEBSPeer agent = snebs.FindPeer(server.SwSerialNo, SNEBSConstants.SNEBS_SERVICE_ID_LICENSEAGENT);
             SNEBSPeer media = snebs.FindPeer(server.SwSerialNo, SNEBSConstants.SNEBS_SERVICE_ID_AKEMISERVER);
-            Assert.NotNull(media);
             foreach (SNEBSPeer peer in new[] { agent, media })
                 using (var web = new WebClient())
                     Assert.Contains(server.SwSerialNo, web.DownloadString("http://" + peer.IPAddress + ":" + (peer.SvcPort + 1) + "/"));
