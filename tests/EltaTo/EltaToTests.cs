@@ -63,7 +63,9 @@ namespace DRADEREX.Tests.EltaTo
         {
             var p = Program("Alien", 117, new ReleaseDate(1979, 5, 25), 4, "Horror");
             p.ParticipantAdd("Ridley Scott", ParticipantKind.Director);
+            p.Plot = "A crew answers a distress call.";
             var back = RoundTrip(p);
+            Assert.Equal("A crew answers a distress call.", back.Plot);
             Assert.Equal(p.Guid, back.Guid);
             Assert.Equal("Alien", back.TitleSort);
             Assert.Equal("1979-05-25", back.ReleaseDate.ToString());
@@ -168,6 +170,7 @@ namespace DRADEREX.Tests.EltaTo
                 AudienceRating.R, AudienceRating.TV14, AudienceRating.PG13, AudienceRating.PG, AudienceRating.G, AudienceRating.TVY7, AudienceRating.TVY };
             foreach (var r in ratings) Assert.Equal(r, AudienceRatingHelper.Parse(AudienceRatingHelper.ToPrettyString(r)));
             Assert.Equal(AudienceRating.PG, AudienceRatingHelper.Parse(5500));
+            Assert.Equal(AudienceRating.PG, AudienceRatingHelper.Parse("Rated PG"));
             Assert.Equal(new[] { "P", "NA", "XXX", "Adult" },
                 new[] { AudienceRating.P, AudienceRating.NA, AudienceRating.XXX, AudienceRating.Adult }.Select(AudienceRatingHelper.ToPrettyString));
             Assert.True(AudienceRatingHelper.canWeWatch(AudienceRating.G, AudienceRating.PG13, false));
@@ -207,6 +210,7 @@ namespace DRADEREX.Tests.EltaTo
             Assert.Equal("Matrix Reloaded, The", global::EltaTo.TitlingTool.StrU_ForSortingPurposes("The Matrix: Reloaded"));
             Assert.Equal("Alien", global::EltaTo.TitlingTool.StrU_ForSortingPurposes("Alien"));
             Assert.Equal("Lord Rings", global::EltaTo.TitlingTool.StrU_RemoveUselessWords("The Lord of the Rings"));
+            Assert.Equal("Alien  Cut ", global::EltaTo.TitlingTool.StrU_SanatizeString_RemoveBracketContents("Alien [1979] Cut [WS]"));
         }
 
         // Job L3.8: bundles are ranked by how well their medium's disc IDs match the searched IDs.
@@ -306,6 +310,7 @@ namespace DRADEREX.Tests.EltaTo
             Assert.Equal(stem + ".amv", location.MetadataFile().FullName);
             Assert.Equal(stem + ".~amv", location.MetadataTempFile().FullName);
             Assert.Equal(stem + ".art", location.ArtFile().FullName);
+            Assert.Equal(stem + ".amv", RoundTrip(location).MetadataFile().FullName);
             Assert.Throws<ArgumentOutOfRangeException>(() => new MediaLocation(new StorageLocation { Root = root }, "/elsewhere/x.mkv"));
         }
 

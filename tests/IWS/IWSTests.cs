@@ -225,9 +225,10 @@ namespace DRADEREX.Tests.IWS
             Assert.Equal(-1, medium.MatchScore(new List<BaseIDRecord> { new BaseIDRecord { Kind = DiscIDKind.FusionIDv3, Identifier = "MS1" } }));
             Assert.Equal(0, new MediumEXRecord().MatchScore(found));
 
-            var cut = new CutEXRecord(new CutRecord { Id = 7, VerifyLevel = 3, TitleDisplay = "Alien", ReleaseDate = new ReleaseDate(1979) });
+            var cut = new CutEXRecord(new CutRecord { Id = 7, ProgramId = 9, VerifyLevel = 3, TitleDisplay = "Alien", ReleaseDate = new ReleaseDate(1979) });
             Assert.Equal(7, cut.Id);
             Assert.Equal(3, cut.VerifyLevel);
+            Assert.Equal(9, ((CutRecord)cut).ProgramId);
             Assert.Equal("1979", cut.ReleaseDate.ToString());
             Assert.Equal(new ParticipantEXRecord { Id = 1, Kind = ParticipantKind.Actor }, new ParticipantEXRecord { Id = 1, Kind = ParticipantKind.Actor });
             Assert.NotEqual(new ParticipantEXRecord { Id = 1, Kind = ParticipantKind.Actor }, new ParticipantEXRecord { Id = 1, Kind = ParticipantKind.Director });

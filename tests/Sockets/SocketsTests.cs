@@ -98,6 +98,8 @@ namespace DRADEREX.Tests.Sockets
                 Assert.EndsWith("\r\n\r\nPOST 2||x:y", post);
                 string chunked = Ask(server.Port, "POST /echo?a=3 HTTP/1.1\r\nContent-Type: application/x-www-form-urlencoded\r\nTransfer-Encoding: chunked\r\n\r\n5\r\nc=abc\r\n0\r\n\r\n");
                 Assert.EndsWith("\r\n\r\nPOST 3||abc", chunked);
+                // A chunk size may carry an extension after a semicolon.
+                Assert.EndsWith("\r\n\r\nPOST 4||abc", Ask(server.Port, "POST /echo?a=4 HTTP/1.1\r\nContent-Type: application/x-www-form-urlencoded\r\nTransfer-Encoding: chunked\r\n\r\n5;n=v\r\nc=abc\r\n0\r\n\r\n"));
 
                 // A body of unknown length ends with the connection, even on keep-alive.
                 Assert.EndsWith("\r\n\r\nc3RyZWFt", Ask(server.Port, "GET /stream HTTP/1.1\r\nConnection: keep-alive\r\n\r\n"));
@@ -114,6 +116,15 @@ namespace DRADEREX.Tests.Sockets
             var wire = new MemoryStream(Ascii("5\r\nhello\r\n6\r\n world\r\n0\r\nX-Sum: 42\r\n\r\n"));
             Assert.Equal("hello world", new StreamReader(new HttpClientResponseBodyStream(response, wire)).ReadToEnd());
             Assert.Equal("42", response.Headers["x-sum"]);
+
+            // A size with an extension, a trailer value kept as sent, and a fixed length that leaves the next reply's bytes alone.
+            response = new HttpClientResponse();
+            wire = new MemoryStream(Ascii("5;n=v\r\nhello\r\n0\r\nX-Sum: 4+2%\r\n\r\n"));
+            Assert.Equal("hello", new StreamReader(new HttpClientResponseBodyStream(response, wire)).ReadToEnd());
+            Assert.Equal("4+2%", response.Headers["x-sum"]);
+            wire = new MemoryStream(Ascii("helloHTTP/1.1 200"));
+            Assert.Equal("hello", new StreamReader(new HttpClientResponseBodyStream(wire, 5)).ReadToEnd());
+            Assert.Equal('H', (char)wire.ReadByte());
         }
 
         // Job L4.5: a UDP server sends a datagram on loopback and receives it.
@@ -197,6 +208,7 @@ namespace DRADEREX.Tests.Sockets
         public void MultiPartParserReadsFieldAndFile()
         {
             var body = "--XyZ\r\nContent-Disposition: form-data; name=\"title\"\r\n\r\nHello\r\n"
+                + "--XyZ\r\ncontent-disposition: form-data; name=\"note\"\r\n\r\nline a\r\nline b\r\n"
                 + "--XyZ\r\nContent-Disposition: form-data; name=\"f\"; filename=\"a.txt\"\r\nContent-Type: text/plain\r\n\r\nline1\r\nline2\r\n--XyZ--\r\n";
             var parser = new MultiPartParser();
             var fields = new Dictionary<string, string>();
@@ -207,6 +219,7 @@ namespace DRADEREX.Tests.Sockets
             parser.OnFormFile += (s, name, fn, ct, st) => fileInfo = name + "/" + fn + "/" + ct;
             parser.Parse(new MemoryStream(Ascii(body)), "multipart/form-data; boundary=XyZ");
             Assert.Equal("Hello", fields["title"]);
+            Assert.Equal("line a\r\nline b", fields["note"]);
             Assert.Equal("f/a.txt/text/plain", fileInfo);
             Assert.Equal("line1\r\nline2", Encoding.ASCII.GetString(file.ToArray()));
         }
@@ -219,6 +232,9 @@ namespace DRADEREX.Tests.Sockets
             Assert.Equal("GET / HTTP/1.1", StreamReaderTool.ReadLine(s));
             Assert.Equal("tail", StreamReaderTool.ReadLine(s));
             Assert.Equal("", StreamReaderTool.ReadLine(s));
+            var dest = new MemoryStream();
+            Assert.False(StreamReaderTool.ReadLine(new MemoryStream(Ascii("ab")), dest));
+            Assert.Equal("ab", Encoding.ASCII.GetString(dest.ToArray()));
         }
     }
 }

@@ -113,6 +113,10 @@ namespace DRADEREX.Tests.Utilities
                 Assert.Throws<Exception>(() => back.HasKey("Nope", "Name"));
                 back.DeleteKey("Main", "Name");
                 Assert.False(back.HasKey("Main", "Name"));
+
+                // A section or key given twice loads; the last value wins.
+                File.WriteAllText(file.FullName, "[A]\r\nk=1\r\n[A]\r\nk=2\r\n");
+                Assert.Equal("2", new INIFile(new FileInfo(file.FullName)).ReadString("A", "k"));
             }
             finally { file.Directory.Delete(true); }
         }

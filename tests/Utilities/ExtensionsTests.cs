@@ -154,6 +154,7 @@ namespace DRADEREX.Tests.Utilities
             Assert.Equal("456789", Encoding.ASCII.GetString(dest.ToArray()));
             Assert.Equal("1:02:03", new TimeSpan(1, 2, 3).ToEasyString());
             Assert.Equal("0:07", TimeSpan.FromSeconds(7).ToEasyString());
+            Assert.Equal("25:00:00", TimeSpan.FromHours(25).ToEasyString());
             Assert.Equal("2 days, 1 hour", new TimeSpan(2, 1, 5, 0).ToPrettyString(2));
             Assert.Equal("a, b, ...", new List<string> { "a", "b", "c" }.ToString_SeparatedBy(", ", 2));
             var list = new List<int> { 1, 2, 3, 4, 5 };
