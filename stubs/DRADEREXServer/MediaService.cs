@@ -229,7 +229,7 @@ namespace DRADEREX.Stubs
 
 		#endregion
 
-		#region Browse (S3-S7)
+		#region Browse
 
 		public NamePage ListNames(Credentials credentials, CGPKind kind, int offset, int count)
 		{
@@ -337,7 +337,7 @@ namespace DRADEREX.Stubs
 
 		#endregion
 
-		#region Edit (S8-S17)
+		#region Edit
 
 		public MediaItem AddVideo(Credentials credentials, string itemType, Guid mediumGuid, VideoChanges changes)
 		{
@@ -571,7 +571,7 @@ namespace DRADEREX.Stubs
 
 		#endregion
 
-		#region Storage and art (S18-S20)
+		#region Storage and art
 
 		public StorageLocationReport GetStorageReport(Credentials credentials)
 		{

@@ -122,7 +122,7 @@ namespace EltaTo.DRADEREX.ClientTools.Service
         [DataMember] public Guid? Series { get; set; }
     }
 
-    /// <summary>Lists and single items of the video library (S3-S7).</summary>
+    /// <summary>Lists and single items of the video library.</summary>
     [ServiceContract(Namespace = ServiceNames.NS)]
     [ServiceKnownType(typeof(VSeries)), ServiceKnownType(typeof(VMedium)), ServiceKnownType(typeof(VProgram))]
     public interface IVideoBrowserContract
@@ -138,7 +138,7 @@ namespace EltaTo.DRADEREX.ClientTools.Service
         MediaItem FetchVideo(Credentials credentials, string itemType, Guid guid);
     }
 
-    /// <summary>Changes to the video library (S8-S17); each sends the matching SNEBS event.</summary>
+    /// <summary>Changes to the video library; each sends the matching SNEBS event.</summary>
     [ServiceContract(Namespace = ServiceNames.NS)]
     [ServiceKnownType(typeof(VSeries)), ServiceKnownType(typeof(VMedium)), ServiceKnownType(typeof(VProgram))]
     public interface IVideoEditorContract
@@ -174,7 +174,7 @@ namespace EltaTo.DRADEREX.ClientTools.Service
         void RefreshMedium(Credentials credentials, Guid guid, bool viaProgram);
     }
 
-    /// <summary>Storage locations and cover art (S18-S20).</summary>
+    /// <summary>Storage locations and cover art.</summary>
     [ServiceContract(Namespace = ServiceNames.NS)]
     public interface IStorageContract
     {
