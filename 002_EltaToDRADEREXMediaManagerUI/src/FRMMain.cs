@@ -307,7 +307,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI
 
         private void mnuFAbout_Click(object sender, RoutedEventArgs e)
         {
-            Dialog1_WPF window = new Dialog1_WPF(Copyright.COMPANY_URL, Copyright.COMPANY_FULL,
+            DlgAbout window = new DlgAbout(Copyright.COMPANY_URL, Copyright.COMPANY_FULL,
                                                  Copyright.LICENSEE_URL, Copyright.LICENSEE_FULL);
             window.Owner = this;
             window.Icon = ResourceTool.GetWindowIcon();

@@ -13,9 +13,9 @@ using System.Security.Policy;
 namespace Alvotor.Utilities.WPF
 {
 	/// <summary>
-	/// Interaction logic for Dialog1_WPF.xaml
+	/// Interaction logic for DlgAbout.xaml
 	/// </summary>
-	public partial class Dialog1_WPF : Window
+	public partial class DlgAbout : Window
 	{
 		#region Private fields
 		private AssemblyTool _assemblyTool = null;
@@ -29,7 +29,7 @@ namespace Alvotor.Utilities.WPF
 		/// <summary>
 		/// Constructor
 		/// </summary>
-        public Dialog1_WPF(string url = "", string urlCaption = "", string urlLicensee = "", string urlLicenseeCaption = "")
+        public DlgAbout(string url = "", string urlCaption = "", string urlLicensee = "", string urlLicenseeCaption = "")
         {
             InitializeComponent();
 
