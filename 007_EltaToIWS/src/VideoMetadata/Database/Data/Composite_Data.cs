@@ -538,12 +538,12 @@ namespace EltaTo.IWS.VideoMetadata.Database.Data
             set { _lastEpisode = value; }
         }
 
-        private long _seriedId;
+        private long _seriesId;
         [DataMember]
         public long SeriesId
         {
-            get { return _seriedId; }
-            set { _seriedId = value; }
+            get { return _seriesId; }
+            set { _seriesId = value; }
         }
 
         private string _notes = "";

@@ -254,18 +254,18 @@ namespace EltaTo.IWS.VideoMetadata.Database.Data
             }
         }
 
-        private Int64 _seriedId = 0;
+        private Int64 _seriesId = 0;
 
         [DataMember]
         public Int64 SeriesId
         {
             get
             {
-                return _seriedId;
+                return _seriesId;
             }
             set
             {
-                _seriedId = value;
+                _seriesId = value;
             }
         }
         
