@@ -43,7 +43,7 @@ namespace EltaTo.IWS.VideoMetadata.Database.Data
 
 			var genre = new GenreRecord();
 			genre.LastEditedBy = "System";
-			genre.VerifyLevel = 1000;
+			genre.VerifyLevel = EltaTo.IWS.Common.Database.DBConstants.MAX_VERIFY_LEVEL;
 			genre.Name = name;
 			return ( genre );
 		}
