@@ -680,11 +680,11 @@ namespace Alvotor.Utilities.MultiTimer
 					//Now actually schedule tasks
 					foreach (var task in performance)
 					{
-						int minWorker, minIOC;
+						int availableWorkers, availableIOC;
 						// This only logs when no pool worker is free; the task is queued either
 						// way and starts when a worker becomes available.
-						ThreadPool.GetAvailableThreads(out minWorker, out minIOC);
-						if (minWorker == 0)
+						ThreadPool.GetAvailableThreads(out availableWorkers, out availableIOC);
+						if (availableWorkers == 0)
 						{
 							if (task.Priority == TaskPriority.High)
 								Log("High priority task (" + task + ") delayed in queue!", LogLevel.Error);
