@@ -159,34 +159,34 @@ namespace Alvotor.Utilities.MediaIDServices.DeductionTools
         const string regexTextDisc   = @"[D|DISC](?<disc>\d{1,2})";
         //
         // Remove season
-        var regex1 = new Regex(regexTextSeason, RegexOptions.IgnoreCase);
+        var seasonRegex = new Regex(regexTextSeason, RegexOptions.IgnoreCase);
         for (int index = (words.Count - 1); index >= 0; index--)
         {
-          var match = regex1.Match(words[index]);
+          var match = seasonRegex.Match(words[index]);
           if (match.Success)
           {
             deducedIsTV     = true;
-            deducedTVSeason = regex1.Match(volumeLabel).Result("${season}").ToIntDef(0);
+            deducedTVSeason = seasonRegex.Match(volumeLabel).Result("${season}").ToIntDef(0);
             words.RemoveAt(index);
           }
         }
         // Remove part number
-        var regex2 = new Regex(regexTextPart, RegexOptions.None);
+        var partRegex = new Regex(regexTextPart, RegexOptions.None);
         for (int index = (words.Count - 1); index >= 0; index--)
         {
-          var match = regex2.Match(words[index]);
+          var match = partRegex.Match(words[index]);
           if (match.Success)
           {
             deducedIsTV = true;
-            deducedPart = regex2.Match(volumeLabel).Result("${part}").ToIntDef(0);
+            deducedPart = partRegex.Match(volumeLabel).Result("${part}").ToIntDef(0);
             words.RemoveAt(index);
           }
         }
         // Remove disc number
-        var regex3 = new Regex(regexTextDisc, RegexOptions.IgnoreCase);
+        var discRegex = new Regex(regexTextDisc, RegexOptions.IgnoreCase);
         for (int index = (words.Count - 1); index >= 0; index--)
         {
-          var match = regex3.Match(words[index]);
+          var match = discRegex.Match(words[index]);
           if (match.Success)
           {
             deducedDisc = match.Result("${disc}").ToIntDef(0);
