@@ -752,21 +752,15 @@ namespace EltaTo.SNEBS
 
         private TimerTask NewTask_SendUpdate()
         {
-            const int FIRST = 16500;
-            const int SUBSEQUENT = 16500;
-            const int RANDOM = 1000;
-            return new TimerTask(FIRST, SUBSEQUENT, RepeatBehavior.UntilCancelled, delegate(TimerTask task)
+            return new TimerTask(TASKDELAY_UPDATE_FIRST, TASKDELAY_UPDATE_SUBSQ, RepeatBehavior.UntilCancelled, delegate(TimerTask task)
             {
-                SendUpdate(RANDOM);
+                SendUpdate(TASKDELAY_UPDATE_RANDOM);
             }, "Send Bus Update", TaskPriority.Normal);
         }
 
         private TimerTask _taskCheckIP = null;
         private TimerTask NewTask_ScanLocalNICs()
         {
-            const int IMMEDIATE = 0;
-            const int SUBSEQUENT = 60000;
-            
             switch(Platform.GetOS())
             {
                 case Platform.OS.Mac10x:        Log("Network interface change detection does not work completely on a Mac.", LogLevel.Warn);    break;
@@ -774,7 +768,7 @@ namespace EltaTo.SNEBS
                 default: break;
             }
 
-            return new TimerTask(IMMEDIATE, SUBSEQUENT, RepeatBehavior.UntilCancelled, delegate(TimerTask task)
+            return new TimerTask(TASKDELAY_NICCHANGE_FIRST, TASKDELAY_NICCHANGE_SUBSQ, RepeatBehavior.UntilCancelled, delegate(TimerTask task)
             {
                 var previousNICs = (IDictionary<String, NetworkInterface>) task.Data;
                 IDictionary<String, NetworkInterface> currentNICs = null;
@@ -801,11 +795,9 @@ namespace EltaTo.SNEBS
 
         private TimerTask NewTask_ScanDNSDatabase()
         {
-            const int IMMEDIATE = 10000;
-            const int SUBSEQUENT = 5000;
             const int PING_THRESHOLD = 61;
             const int EXPIRE_THRESHOLD = PING_THRESHOLD+36;
-            return new TimerTask(IMMEDIATE, SUBSEQUENT, RepeatBehavior.UntilCancelled, delegate(TimerTask task)
+            return new TimerTask(TASKDELAY_DNSDATABASE_CHECK_FIRST, TASKDELAY_DNSDATABASE_CHECK_SUBSQ, RepeatBehavior.UntilCancelled, delegate(TimerTask task)
             {
                 Log("Check DNS DB for outdated Peers.", LogLevel.Info);
                 var records = _database.FindOldPeers(TimeSpan.FromSeconds(EXPIRE_THRESHOLD));

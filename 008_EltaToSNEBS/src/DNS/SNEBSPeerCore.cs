@@ -188,7 +188,7 @@ namespace EltaTo.SNEBS.DNS
 				// available port. Values above 65535 are stored as given.
 				if (value < 0)
 				{
-					_svcPort = 0;
+					_svcPort = SNEBSConstants.SNEBS_SERVICE_PORT_NONEAVAILABLE;
 				}
 				else
 				{
