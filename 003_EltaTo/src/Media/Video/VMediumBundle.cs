@@ -167,11 +167,11 @@ namespace EltaTo.Media.Video
 
         public void GenerateAggregate()
         {
-            DateTime min;
-            DateTime max;
-            DateTime earliestRelease;
-            bool fromSeries;
-            Aggregate.Aggregate(Programs, out min, out max, out earliestRelease, out fromSeries);
+            DateTime created;
+            DateTime edited;
+            DateTime expires;
+            bool visible;
+            Aggregate.Aggregate(Programs, out created, out edited, out expires, out visible);
             if (Medium != null)
             {
                 Medium._Aggregate(Programs);
