@@ -549,10 +549,10 @@ namespace Alvotor.Sockets.UDP
                 // Stay in the loop while intitial server didn't resetted its isListening state.
                 while(_reader == Thread.CurrentThread)
                 {
-                    var reader = new IPEndPoint(IPAddress.Any, 0);
+                    var remoteEP = new IPEndPoint(IPAddress.Any, 0);
                     byte[] bytes = new byte[2048];
-                    bytes = server.Receive(ref reader);
-                    ProcessMessage(new UdpMessage(reader, bytes));
+                    bytes = server.Receive(ref remoteEP);
+                    ProcessMessage(new UdpMessage(remoteEP, bytes));
                 }
             }
             catch (SocketException)
