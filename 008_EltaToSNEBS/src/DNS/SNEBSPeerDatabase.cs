@@ -276,7 +276,7 @@ namespace EltaTo.SNEBS.DNS
 					newRecord = false;
 					if (SNEBSPeer.IsDifferent(record, existingRecord) == true)
 					{
-						string notUpdatedReason = "";
+						string updateReason = "";
 
 						// Record has changed if the older is not too old compared to the base delay.
 						DateTime lastActivity = existingRecord.LastActivity;
@@ -294,7 +294,7 @@ namespace EltaTo.SNEBS.DNS
 							_records.Add(record.Key, record);
 
 							updatedRecord = true;
-							notUpdatedReason = "(Record is old)";
+							updateReason = "(Record is old)";
 						}
 						else
 						{	// If older record is different by more than the IPAddress we still update it.
@@ -307,13 +307,13 @@ namespace EltaTo.SNEBS.DNS
 								_records.Add(record.Key, record);
 
 								updatedRecord = true;
-								notUpdatedReason = "(Record has changes other than IP Address)";
+								updateReason = "(Record has changes other than IP Address)";
 							}
 						}
 						
 						if (updatedRecord == true)
 						{
-							Log("Updated record : " + record + notUpdatedReason, LogLevel.Normal);
+							Log("Updated record : " + record + updateReason, LogLevel.Normal);
 						}
 						else
 						{
