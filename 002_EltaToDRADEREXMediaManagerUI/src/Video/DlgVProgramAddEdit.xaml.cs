@@ -9,7 +9,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using EltaTo.DRADEREX.ClientTools.Agent.Video.Browser.Fetch;
 using EltaTo.DRADEREX.ClientTools.Agent.Video.Editor;
-using EltaTo.DRADEREX.ClientTools.Agent.Video.Import;
 using static EltaTo.DRADEREX.ClientTools.CoverArtCache;
 using EltaTo.DRADEREX.MediaManager.Components;
 using EltaTo.DRADEREX.MediaManager.Core;
@@ -288,10 +287,10 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 		{
 			if (Program == null) return;
 			var dlg = new DlgEditSeason { Owner = this };
-			var dns = dlg.Execute(Program.Season);
-			if (dns != null)
+			var newSeason = dlg.Execute(Program.Season);
+			if (newSeason != null)
 			{
-				Program.Season = (double)dns;
+				Program.Season = (double)newSeason;
 				if (Program.Season <= 0) btnSeason.Content = "Movie";
 				else btnSeason.Content = Program.Season.ToString();
 			}
@@ -800,14 +799,14 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 
     				if (Op == DlgVProgramAddEdit.Operation.Add)
     				{
-    					string mdv = program.ArtMD5;
-    					if (artStream != null) mdv = null;
+    					string artMD5 = program.ArtMD5;
+    					if (artStream != null) artMD5 = null;
 
 						_agent.StartAdd
 						(
 							g,
 
-							mdv,
+							artMD5,
 							artStream,
 							true,
 
@@ -933,7 +932,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Video
 			try
 			{
 				var agent = ManagerCore.GetInstance().GetAgent_IwsCredential();
-				((IwsCredentialAgent)agent).RefreshMediumViaProgram(Program.Guid);
+				agent.RefreshMediumViaProgram(Program.Guid);
 				MessageBox.Show("Medium (disc) refresh has been requested.", "Internet Refresh", MessageBoxButton.OK, MessageBoxImage.Information);
 
 				Close();
