@@ -263,15 +263,15 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 		/// </summary>
 		public void AddThumb(System.Windows.Controls.Image thumbImage)
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this._locker, ref flag);
+				Monitor.Enter(this._locker, ref lockTaken);
 				this._thumbs.Add(thumbImage);
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this._locker);
 				}
@@ -299,10 +299,10 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 		/// </summary>
 		private void Display()
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this._locker, ref flag);
+				Monitor.Enter(this._locker, ref lockTaken);
 				if (this.Clear)
 				{
 					this.imageCoverArt.Source = null;
@@ -358,7 +358,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this._locker);
 				}
@@ -374,15 +374,15 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 		{
 			add
 			{
-				bool flag = false;
+				bool lockTaken = false;
 				try
 				{
-					Monitor.Enter(this.EventLocker, ref flag);
+					Monitor.Enter(this.EventLocker, ref lockTaken);
 					this._onExportImage += value;
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(this.EventLocker);
 					}
@@ -390,10 +390,10 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 			}
 			remove
 			{
-				bool flag = false;
+				bool lockTaken = false;
 				try
 				{
-					Monitor.Enter(this.EventLocker, ref flag);
+					Monitor.Enter(this.EventLocker, ref lockTaken);
 					if (value != null)
 					{
 						this._onExportImage -= value;
@@ -405,7 +405,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(this.EventLocker);
 					}
@@ -422,15 +422,15 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 		{
 			add
 			{
-				bool flag = false;
+				bool lockTaken = false;
 				try
 				{
-					Monitor.Enter(this.EventLocker, ref flag);
+					Monitor.Enter(this.EventLocker, ref lockTaken);
 					this._onNeedImageStream += value;
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(this.EventLocker);
 					}
@@ -438,10 +438,10 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 			}
 			remove
 			{
-				bool flag = false;
+				bool lockTaken = false;
 				try
 				{
-					Monitor.Enter(this.EventLocker, ref flag);
+					Monitor.Enter(this.EventLocker, ref lockTaken);
 					if (value != null)
 					{
 						this._onNeedImageStream -= value;
@@ -453,7 +453,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(this.EventLocker);
 					}
@@ -468,15 +468,15 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 		{
 			add
 			{
-				bool flag = false;
+				bool lockTaken = false;
 				try
 				{
-					Monitor.Enter(this.EventLocker, ref flag);
+					Monitor.Enter(this.EventLocker, ref lockTaken);
 					this._onNeedImageFile += value;
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(this.EventLocker);
 					}
@@ -484,10 +484,10 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 			}
 			remove
 			{
-				bool flag = false;
+				bool lockTaken = false;
 				try
 				{
-					Monitor.Enter(this.EventLocker, ref flag);
+					Monitor.Enter(this.EventLocker, ref lockTaken);
 					if (value != null)
 					{
 						this._onNeedImageFile -= value;
@@ -499,7 +499,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(this.EventLocker);
 					}
@@ -515,15 +515,15 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 		{
 			add
 			{
-				bool flag = false;
+				bool lockTaken = false;
 				try
 				{
-					Monitor.Enter(this.EventLocker, ref flag);
+					Monitor.Enter(this.EventLocker, ref lockTaken);
 					this._onSelectImage += value;
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(this.EventLocker);
 					}
@@ -531,10 +531,10 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 			}
 			remove
 			{
-				bool flag = false;
+				bool lockTaken = false;
 				try
 				{
-					Monitor.Enter(this.EventLocker, ref flag);
+					Monitor.Enter(this.EventLocker, ref lockTaken);
 					if (value != null)
 					{
 						this._onSelectImage -= value;
@@ -546,7 +546,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(this.EventLocker);
 					}
@@ -562,10 +562,10 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 		private void popupArt_Opened(object sender, RoutedEventArgs e)
 		{
 			this.puActualSize.IsChecked = this.imageCoverArt.Stretch == Stretch.None;
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this._locker, ref flag);
+				Monitor.Enter(this._locker, ref lockTaken);
 				this.puActualSize.IsEnabled = !this.Clear;
 				this.puSelect.IsEnabled = this.IsEditable;
 				// Paste also needs an image on the clipboard at the moment the menu opens.
@@ -579,7 +579,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this._locker);
 				}
@@ -597,17 +597,17 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 
 		public void RemoveThumb(System.Windows.Controls.Image thumbImage)
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this._locker, ref flag);
+				Monitor.Enter(this._locker, ref lockTaken);
 				// Removes one matching entry; the removed control keeps the last source it was
 				// given.
 				this._thumbs.Remove(thumbImage);
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this._locker);
 				}
@@ -622,15 +622,15 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 		protected virtual void NotifyOnExportImage(ref System.IO.FileInfo imageFile, SaveFileDialog saveDialog)
 		{
 			CoverArtViewer.ExportImageDelegate onExportImage;
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this.EventLocker, ref flag);
+				Monitor.Enter(this.EventLocker, ref lockTaken);
 				onExportImage = this._onExportImage;
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.EventLocker);
 				}
@@ -647,15 +647,15 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 		protected virtual void NotifyOnNeedImageFile(ref System.IO.FileInfo imageFile)
 		{
 			CoverArtViewer.NeedImageFileDelegate onNeedImageFile;
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this.EventLocker, ref flag);
+				Monitor.Enter(this.EventLocker, ref lockTaken);
 				onNeedImageFile = this._onNeedImageFile;
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.EventLocker);
 				}
@@ -672,15 +672,15 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 		protected virtual void NotifyOnNeedImageStream(ref System.IO.Stream imageStream, ref bool ownsStream)
 		{
 			CoverArtViewer.NeedImageDelegateStream onNeedImageStream;
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this.EventLocker, ref flag);
+				Monitor.Enter(this.EventLocker, ref lockTaken);
 				onNeedImageStream = this._onNeedImageStream;
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.EventLocker);
 				}
@@ -694,15 +694,15 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 		protected virtual void NotifyOnSelectImage(ref System.IO.FileInfo imageFile, OpenFileDialog openDialog)
 		{
 			CoverArtViewer.SelectImageDelegate onSelectImage;
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this.EventLocker, ref flag);
+				Monitor.Enter(this.EventLocker, ref lockTaken);
 				onSelectImage = this._onSelectImage;
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.EventLocker);
 				}
@@ -738,16 +738,16 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 		/// </summary>
 		private void puClear_Click(object sender, RoutedEventArgs e)
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this._locker, ref flag);
+				Monitor.Enter(this._locker, ref lockTaken);
 				this.NewImage = null;
 				this.Clear = true;
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this._locker);
 				}
@@ -780,11 +780,11 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 					Title = "Export Cover Art as JPeg"
 				};
 				this.NotifyOnExportImage(ref fileInfo, saveFileDialog);
-				bool? nullable = null;
+				bool? dialogResult = null;
 				if (fileInfo == null || !fileInfo.ReallyExists())
 				{
-					nullable = saveFileDialog.ShowDialog();
-					if ((nullable.HasValue ? nullable.GetValueOrDefault() : false))
+					dialogResult = saveFileDialog.ShowDialog();
+					if ((dialogResult.HasValue ? dialogResult.GetValueOrDefault() : false))
 					{
 						fileInfo = new System.IO.FileInfo(saveFileDialog.FileName);
 					}
@@ -799,10 +799,10 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 				{
 					fileInfo.Delete();
 				}
-				bool flag = false;
+				bool lockTaken = false;
 				try
 				{
-					Monitor.Enter(locker = this._locker, ref flag);
+					Monitor.Enter(locker = this._locker, ref lockTaken);
 					// An edited image is written as its stored bytes; otherwise the original
 					// stream is copied byte for byte, in whatever format the handler's stream
 					// holds.
@@ -818,8 +818,8 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 						Stream stream = null;
 						// Starts true so the stream is closed after copying unless the handler
 						// sets ownsStream to false.
-						bool flag1 = true;
-						this.NotifyOnNeedImageStream(ref stream, ref flag1);
+						bool ownsStream = true;
+						this.NotifyOnNeedImageStream(ref stream, ref ownsStream);
 						if (stream == null)
 						{
 							return;
@@ -828,7 +828,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 						{
 							stream.CopyTo(fileStream1);
 						}
-						if (flag1)
+						if (ownsStream)
 						{
 							stream.Close();
 						}
@@ -836,7 +836,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(locker);
 					}
@@ -861,10 +861,10 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 			}
 			try
 			{
-				bool flag = false;
+				bool lockTaken = false;
 				try
 				{
-					Monitor.Enter(locker = this._locker, ref flag);
+					Monitor.Enter(locker = this._locker, ref lockTaken);
 					// The edited bytes are decoded as JPEG and the first frame is handed to
 					// SetClipboardHelper.
 					if (this.NewImage != null)
@@ -875,8 +875,8 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 					else
 					{
 						Stream stream = null;
-						bool flag1 = true;
-						this.NotifyOnNeedImageStream(ref stream, ref flag1);
+						bool ownsStream = true;
+						this.NotifyOnNeedImageStream(ref stream, ref ownsStream);
 						if (stream == null)
 						{
 							return;
@@ -891,7 +891,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 							JpegBitmapDecoder jpegBitmapDecoder1 = new JpegBitmapDecoder(memoryStream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad);
 							(new SetClipboardHelper(jpegBitmapDecoder1.Frames[0])).Execute();
 						}
-						if (flag1)
+						if (ownsStream)
 						{
 							stream.Close();
 						}
@@ -899,7 +899,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(locker);
 					}
@@ -932,10 +932,10 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 						};
 						jpegBitmapEncoder.Frames.Add(BitmapFrame.Create(Clipboard.GetImage()));
 						object locker = default(object);
-						bool flag = false;
+						bool lockTaken = false;
 						try
 						{
-							Monitor.Enter(locker = this._locker, ref flag);
+							Monitor.Enter(locker = this._locker, ref lockTaken);
 							this.Clear = false;
 							// Assigning a fresh stream and then saving through the getter writes
 							// from position 0.
@@ -944,7 +944,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 						}
 						finally
 						{
-							if (flag)
+							if (lockTaken)
 							{
 								Monitor.Exit(locker);
 							}
@@ -969,16 +969,16 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 		/// </summary>
 		private void puRestore_Click(object sender, RoutedEventArgs e)
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this._locker, ref flag);
+				Monitor.Enter(this._locker, ref lockTaken);
 				this.NewImage = null;
 				this.Clear = false;
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this._locker);
 				}
@@ -999,13 +999,13 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 					Title = "Select Cover Art"
 				};
 				this.NotifyOnSelectImage(ref fileInfo, openFileDialog);
-				bool? nullable = null;
+				bool? dialogResult = null;
 				// The dialog opens only if the handler gave no file or a file that does not exist;
 				// cancelling it leaves fileInfo null and ends here.
 				if (fileInfo == null || !fileInfo.ReallyExists())
 				{
-					nullable = openFileDialog.ShowDialog();
-					if ((nullable.HasValue ? nullable.GetValueOrDefault() : false))
+					dialogResult = openFileDialog.ShowDialog();
+					if ((dialogResult.HasValue ? dialogResult.GetValueOrDefault() : false))
 					{
 						fileInfo = new System.IO.FileInfo(openFileDialog.FileName);
 					}
@@ -1018,17 +1018,17 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 				// as they are, and Display decodes NewImage as JPEG.
 				using (System.IO.FileStream fileStream1 = new System.IO.FileStream(fileInfo.FullName, FileMode.Open, FileAccess.Read))
 				{
-					bool flag = false;
+					bool lockTaken = false;
 					try
 					{
-						Monitor.Enter(locker = this._locker, ref flag);
+						Monitor.Enter(locker = this._locker, ref lockTaken);
 						this.Clear = false;
 						this.NewImage = new MemoryStream();
 						fileStream1.CopyTo(this.NewImage);
 					}
 					finally
 					{
-						if (flag)
+						if (lockTaken)
 						{
 							Monitor.Exit(locker);
 						}
@@ -1068,10 +1068,10 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 			{
 				return;
 			}
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this._locker, ref flag);
+				Monitor.Enter(this._locker, ref lockTaken);
 				if (this.NewImage != null)
 				{
 					System.Drawing.Image image = null;
@@ -1093,8 +1093,8 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 				else
 				{
 					Stream stream = null;
-					bool flag1 = true;
-					this.NotifyOnNeedImageStream(ref stream, ref flag1);
+					bool ownsStream = true;
+					this.NotifyOnNeedImageStream(ref stream, ref ownsStream);
 					if (stream == null)
 					{
 						return;
@@ -1116,7 +1116,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 					}
 					this.NewImage = new MemoryStream();
 					ImageTool.WriteJpeg(this.NewImage, image1, 100L);
-					if (flag1)
+					if (ownsStream)
 					{
 						stream.Close();
 					}
@@ -1124,7 +1124,7 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this._locker);
 				}
