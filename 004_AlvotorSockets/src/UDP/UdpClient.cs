@@ -486,11 +486,7 @@ namespace Alvotor.Sockets.UDP
             catch (SocketException ex)
             {
                 Log("Unable to listen on " + LocalEP.ToString() + " (" + ex.Message + ")", LogLevel.Error);
-                if (_socket != null)
-                {
-                    _socket.Close();
-                }
-                _socket = null;
+                Stop();
                 throw ex;
             }
         }
