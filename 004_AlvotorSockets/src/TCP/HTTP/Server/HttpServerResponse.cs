@@ -174,7 +174,6 @@ namespace Alvotor.Sockets.TCP.HTTP.Server
           stream.Write(buffer, 0, bytesRead);
           streamWriteBytesTotal += bytesRead;
         }
-        response.BodyStream = null;
         stream.Flush();
       }
       }
