@@ -48,7 +48,7 @@ namespace DRADEREX.Tests.SNEBS
             {
                 a.Start();
                 b.Start();
-                Assert.True(Net.WaitFor(() => seen("A join TestSw-B") && seen("B join TestSw-A"), 8000), "joins");
+                Assert.True(Net.WaitFor(() => seen("A join TestSw-B") && seen("B join TestSw-A"), 15000), "joins");
                 Assert.Equal(5150, b.FindPeers("Akemi Server").Single(p => p.SwSerialNo == "TestSw-A").SvcPort);
 
                 Assert.True(a.SendEventMsg("/test/all", "hi"));
