@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using System.Globalization;
-using System.Security.Cryptography;
 using Alvotor.Utilities.Database.SQL;
 using EltaTo.IWS.Common.Database.Data;
 
@@ -172,11 +171,7 @@ using EltaTo.IWS.Common.Database.Data;
 				throw new ArgumentNullException("customer");
 			}
 			if (password == null) {
-				byte[] bytes = new byte [16];
-				using (RandomNumberGenerator rng = RandomNumberGenerator.Create ()) {
-					rng.GetBytes (bytes);
-				}
-				password = Convert.ToBase64String (bytes);
+				password = TableSQLTool_Common.RandomPassword ();
 			}
 			if (String.IsNullOrEmpty (customer.Id)) {
 				throw new ArgumentNullException("customer.Id");

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using System.Security.Cryptography;
 using Alvotor.Utilities.Database.SQL;
 using EltaTo.IWS.Common.Database.Data;
 
@@ -114,12 +113,7 @@ namespace EltaTo.IWS.Common.Database.SQL
             }
             if (password == null)
             {
-                byte[] bytes = new byte[16];
-                using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
-                {
-                    rng.GetBytes(bytes);
-                }
-                password = Convert.ToBase64String(bytes);
+                password = TableSQLTool_Common.RandomPassword();
             }
             if (String.IsNullOrEmpty(password))
             {
