@@ -49,6 +49,41 @@ namespace DRADEREX.Tests.Utilities
             finally { timer.Stop(); }
         }
 
+        // Job L5.23: a caller of Find does not wait out the idle scheduler's sleep, and after
+        // Resume the timer stays active and takes tasks, even when the old scheduler thread ends
+        // last (its "Stopped" line is held up to make it so).
+        [Fact]
+        public void ResumeKeepsTheTimerActiveAndIdleSleepDoesNotBlockCallers()
+        {
+            var logger = Logger.GetInstance();
+            var old = logger.Writer;
+            var timer = new MultiTimer(2000);
+            timer.Start();
+            try
+            {
+                Thread.Sleep(200);
+                var watch = System.Diagnostics.Stopwatch.StartNew();
+                timer.Find("none");
+                Assert.True(watch.ElapsedMilliseconds < 1000, "Find waited " + watch.ElapsedMilliseconds + " ms");
+                logger.Writer = new SlowStoppedWriter();
+                timer.LogFilter = LogLevel.Info;
+                timer.Resume();
+                Thread.Sleep(600);
+                Assert.True(timer.Active);
+                Assert.NotNull(timer.Add(new TimerTask(60000, name: "after-resume")));
+            }
+            finally { timer.Stop(); logger.Writer = old; }
+        }
+
+        sealed class SlowStoppedWriter : StringWriter
+        {
+            public override void WriteLine(string value)
+            {
+                if (value.Contains("Stopped")) Thread.Sleep(300);
+                base.WriteLine(value);
+            }
+        }
+
         // Job L5.1: a logged line names its source; messages below the filter are dropped.
         // Also L5.23's error path: Add on a timer that is not running returns null and warns.
         [Fact]

@@ -172,6 +172,9 @@ namespace Alvotor.Utilities.MultiTimer
 			// Suspend interrupts it, which makes its Sleep or lock wait throw.
 			newThread.IsBackground = true;
 			// Active is true once Start returns, so a task added right after Start is accepted.
+			// _thread names the new thread before it runs, so an older thread that ends late
+			// knows it is no longer the current one.
+			_thread = newThread;
 			_running = true;
 			newThread.Start();
 			Log("Started...", LogLevel.Info);
@@ -193,6 +196,7 @@ namespace Alvotor.Utilities.MultiTimer
 			_stopwatch.Start();
 
 			//Reschedule all tasks as new, removing any old queued-up delayed tasks
+			lock (_locker)
 			foreach (var task in _tasks)
 			{
 				// Start uses each task's first delay, as for a fresh task, and ScheduleNew also
@@ -216,6 +220,7 @@ namespace Alvotor.Utilities.MultiTimer
 			_stopwatch.Start();
 
 			//Reschedule all tasks using their existing settings, ignoring any old queued-up delayed tasks
+			lock (_locker)
 			foreach (var task in _tasks)
 			{
 				// A task with a subsequent delay of 5000 is next due 5000 ms after Resume, however
@@ -262,7 +267,7 @@ namespace Alvotor.Utilities.MultiTimer
 
 			//Remove all TBD tasks so they may be rescheduled
 			_stopwatch.Stop();
-			lock (_tbd)
+			lock (_locker)
 			{
 				// Emptying _tbd drops every pending due time, but _tasks is kept so Resume or
 				// Start can requeue the tasks.
@@ -281,7 +286,7 @@ namespace Alvotor.Utilities.MultiTimer
 
 			//Remove all not-yet-run events as well as event associations to prevent events from being refired
 			//just because the client didn't heed the Stop call.
-			lock (_tbd)
+			lock (_locker)
 			{
 				foreach (TimerTask task in _tasks)
 				{
@@ -605,11 +610,11 @@ namespace Alvotor.Utilities.MultiTimer
 					performance = new List<TimerTask>();
 					lock (_locker)
 					{
-						// With nothing queued, the thread sleeps for one resolution and checks
-						// again.
+						// With nothing queued, the thread waits for one resolution and checks
+						// again; Wait lets go of _locker meanwhile, so Add, Remove and Find go on.
 						if (_tbd.Keys.Count == 0)
 						{
-							Thread.Sleep(_resolutionInMSec);
+							Monitor.Wait(_locker, _resolutionInMSec);
 							continue;
 						}
 						long watch = _stopwatch.ElapsedMilliseconds;
@@ -702,10 +707,12 @@ namespace Alvotor.Utilities.MultiTimer
 			catch (Exception)
 			{
 				// Any exception ends the loop, including the ThreadInterruptedException raised by
-				// Suspend's Interrupt, and the thread then marks itself as not running.
+				// Suspend's Interrupt, and the thread then marks itself as not running, unless a
+				// newer thread has taken its place.
 				Log("Stopped", LogLevel.Info);
 			}
-			_running = false;
+			if (_thread == null || _thread == Thread.CurrentThread)
+				_running = false;
 		}
 
 		/// <summary>
