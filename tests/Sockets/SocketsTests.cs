@@ -80,6 +80,7 @@ namespace DRADEREX.Tests.Sockets
             var server = new HttpServer { LocalEP = new IPEndPoint(IPAddress.Loopback, Net.FreePort()) };
             server.OnRequestAvailable += (HttpServer s, HttpServerRequest rq, HttpServerResponse rs, ref object user) =>
             {
+                if (rq.Uri == "/text") rs.ReadBodyFromString("[" + rq.SaveBodyToString() + "]");
                 if (rq.Uri == "/stream") rs.BodyStream = new CryptoStream(new MemoryStream(Ascii("stream")), new ToBase64Transform(), CryptoStreamMode.Read);
                 if (rq.Uri != "/echo") return;
                 rs.ContentType = "text/plain";
@@ -100,6 +101,11 @@ namespace DRADEREX.Tests.Sockets
                 Assert.EndsWith("\r\n\r\nPOST 3||abc", chunked);
                 // A chunk size may carry an extension after a semicolon.
                 Assert.EndsWith("\r\n\r\nPOST 4||abc", Ask(server.Port, "POST /echo?a=4 HTTP/1.1\r\nContent-Type: application/x-www-form-urlencoded\r\nTransfer-Encoding: chunked\r\n\r\n5;n=v\r\nc=abc\r\n0\r\n\r\n"));
+                // A header with an empty value, and a form type with a charset.
+                Assert.EndsWith("\r\n\r\nPOST 5||abc", Ask(server.Port, "POST /echo?a=5 HTTP/1.1\r\nX-Empty:\r\nContent-Type: application/x-www-form-urlencoded\r\nContent-Length: 5\r\n\r\nc=abc"));
+                Assert.EndsWith("\r\n\r\nPOST 6||abc", Ask(server.Port, "POST /echo?a=6 HTTP/1.1\r\nContent-Type: Application/x-www-form-urlencoded; charset=UTF-8\r\nContent-Length: 5\r\n\r\nc=abc"));
+                // A handler may read the text body of a request that has none.
+                Assert.EndsWith("\r\n\r\n[]", Ask(server.Port, "GET /text HTTP/1.1\r\n\r\n"));
 
                 // A body of unknown length ends with the connection, even on keep-alive.
                 Assert.EndsWith("\r\n\r\nc3RyZWFt", Ask(server.Port, "GET /stream HTTP/1.1\r\nConnection: keep-alive\r\n\r\n"));

@@ -160,6 +160,8 @@ namespace Alvotor.Sockets.TCP.HTTP.Server
     public string SaveBodyToString(System.Text.Encoding encoding, bool detectEncodingFromByteOrderMarks = false)
     {
       string result;
+      if (BodyStream == null)
+        return "";
       lock (_bodyStreamLocker)
         try
         {
@@ -213,7 +215,8 @@ namespace Alvotor.Sockets.TCP.HTTP.Server
             throw new HttpParseException("Server (HTTP/0.9) cannot support message versions other than 0.9.");
           break;
         case HttpVersionMajor.HTTP1:
-          while (msgLine != "")
+          // Headers end at the blank line; a header with an empty value leaves msgLine empty too, but not fab
+          while (msgLine != "" || fab != "")
           {
             // Read the next header
             msgLine = StreamReaderTool.ReadLine(stream, "\r\n");
@@ -236,7 +239,7 @@ namespace Alvotor.Sockets.TCP.HTTP.Server
             else
               request.BodyStream = new HttpServerRequestBodyStream(stream, request.ContentLength);
             // We'll handle form posts here
-            if (request.ContentType.Equals("application/x-www-form-urlencoded", StringComparison.Ordinal))
+            if (request.ContentType.Pop(";").Trim().Equals("application/x-www-form-urlencoded", StringComparison.OrdinalIgnoreCase))
             {
               request.RawFormData = request.SaveBodyToString();
               request.ContentLength = 0;
