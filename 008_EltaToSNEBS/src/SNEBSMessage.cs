@@ -458,7 +458,7 @@ namespace EltaTo.SNEBS
                                 if (size != body.Length)
                                     throw new Exception("Header invalid (bad content length)");
                             }
-                            catch
+                            catch (FormatException)
                             {
                             }
                             break;

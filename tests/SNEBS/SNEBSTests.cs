@@ -25,6 +25,9 @@ namespace DRADEREX.Tests.SNEBS
             Assert.Equal(7, back.From.MsgSeqNo);
             Assert.Equal(5150, back.From.SvcPort);
             Assert.Equal("body", back.BodyAsString);
+            // A body that is not the size its header gives is refused.
+            string cut = System.Text.Encoding.GetEncoding(1251).GetString(new SNEBSMessage("/draderex/x", from, "body", "").AsBytes());
+            Assert.ThrowsAny<Exception>(() => SNEBSMessage.FromString(cut.Substring(0, cut.Length - 1)));
         }
 
         // Jobs L8.1-L8.4 and L8.6 (on L4.6/L4.8): two clients see each other join, a broadcast and
