@@ -1029,6 +1029,13 @@ namespace EltaTo.Media.Video
                 clone.ParticipantsRectify();
             }
 
+            clone._bookmarks = new VBookmarkSet();
+            if (this._bookmarks != null)
+            {
+                clone._bookmarks.Start = this._bookmarks.Start;
+                clone._bookmarks.List.AddRange(this._bookmarks.List);
+            }
+
             return clone;
         }
         #endregion
