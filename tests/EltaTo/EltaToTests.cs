@@ -77,6 +77,10 @@ namespace DRADEREX.Tests.EltaTo
             var clone = p.DeepClone();
             clone.CategoryAdd("Sci-Fi");
             Assert.Single(p.Categories);
+            clone.Bookmarks.Start = Bookmark(1, 0);
+            clone.Bookmarks.Add(Bookmark(1, 10));
+            Assert.Null(p.Bookmarks.Start);
+            Assert.Empty(p.Bookmarks.List);
         }
 
         // Job L3.2: ranked categories keep magic categories at their fixed rank; participants rank within their role.
@@ -131,6 +135,14 @@ namespace DRADEREX.Tests.EltaTo
                 series._Aggregate(order);
                 Assert.Equal("2001-03", series.Aggregate.ReleaseDate.ToString());
             }
+
+            // The programs' edit times aggregate to the latest.
+            programs[0].Edited = new DateTime(2012, 1, 1);
+            programs[1].Edited = new DateTime(2012, 6, 1);
+            DateTime created, edited, expires;
+            bool visible;
+            new VProgramAggregateInformation().Aggregate(programs, out created, out edited, out expires, out visible);
+            Assert.Equal(new DateTime(2012, 6, 1), edited);
 
             var medium = new VMedium("Box");
             var bundle = new VMediumBundle { Medium = medium, Programs = programs };

@@ -179,7 +179,7 @@ namespace EltaTo.Media.Video
                 if (p.Visible == false) continue;
 
                 if (created == DateTime.MinValue || created.CompareTo(p.Created) < 0) created = p.Created;
-                if (edited == DateTime.MinValue || edited.CompareTo(p.Edited) > 0) edited = p.Edited;
+                if (edited == DateTime.MinValue || edited.CompareTo(p.Edited) < 0) edited = p.Edited;
                 if (p.Expires != DateTime.MinValue)
                 {
                     if (expires == DateTime.MinValue) expires = p.Expires;
