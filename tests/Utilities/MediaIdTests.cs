@@ -35,6 +35,8 @@ namespace DRADEREX.Tests.Utilities
             Assert.Equal("THE MATRIX|False|0|0|0", Label("THE_MATRIX_DVD_CS"));
             Assert.Equal("The Office|True|0|0|0", Label("TheOffice_Complete"));
             Assert.Equal("|False|0|0|0", Label("  "));
+            // A word with C or I before a digit is no disc number.
+            Assert.Equal("MUSIC2|False|0|0|0", Label("MUSIC2"));
         }
 
         // Job L5.22: title, year, season and episodes from file names; titles keep single spaces.

@@ -156,7 +156,7 @@ namespace Alvotor.Utilities.MediaIDServices.DeductionTools
       {
         const string regexTextSeason = @"[S](?<season>\d{1,2})";
         const string regexTextPart   = @"[P](?<part>\d{1,2})";
-        const string regexTextDisc   = @"[D|DISC](?<disc>\d{1,2})";
+        const string regexTextDisc   = @"(?:D|DISC)(?<disc>\d{1,2})";
         //
         // Remove season
         var seasonRegex = new Regex(regexTextSeason, RegexOptions.IgnoreCase);
