@@ -166,7 +166,7 @@ namespace Alvotor.Utilities.MediaIDServices.DeductionTools
           if (match.Success)
           {
             deducedIsTV     = true;
-            deducedTVSeason = seasonRegex.Match(volumeLabel).Result("${season}").ToIntDef(0);
+            deducedTVSeason = match.Result("${season}").ToIntDef(0);
             words.RemoveAt(index);
           }
         }
@@ -178,7 +178,7 @@ namespace Alvotor.Utilities.MediaIDServices.DeductionTools
           if (match.Success)
           {
             deducedIsTV = true;
-            deducedPart = partRegex.Match(volumeLabel).Result("${part}").ToIntDef(0);
+            deducedPart = match.Result("${part}").ToIntDef(0);
             words.RemoveAt(index);
           }
         }
@@ -225,7 +225,7 @@ namespace Alvotor.Utilities.MediaIDServices.DeductionTools
             if (match.Success)
             {
               deducedIsTV = true;
-              deducedDisc = regex6.Match(volumeLabel).Result("${disc}").ToIntDef(0);
+              deducedDisc = match.Result("${disc}").ToIntDef(0);
               words.RemoveAt(index);
             }
           }
@@ -236,7 +236,7 @@ namespace Alvotor.Utilities.MediaIDServices.DeductionTools
             if (match.Success)
             {
               deducedIsTV = true;
-              deducedDisc = regex7.Match(volumeLabel).Result("${disc}").ToIntDef(0);
+              deducedDisc = match.Result("${disc}").ToIntDef(0);
               words.RemoveAt(index);
             }
           }
@@ -247,7 +247,7 @@ namespace Alvotor.Utilities.MediaIDServices.DeductionTools
             var match = regex8.Match(words[index]);
             if (match.Success)
             {
-              deducedDisc = regex8.Match(volumeLabel).Result("${disc}").ToIntDef(0);
+              deducedDisc = match.Result("${disc}").ToIntDef(0);
               words.RemoveAt(index);
             }
           }
@@ -257,7 +257,7 @@ namespace Alvotor.Utilities.MediaIDServices.DeductionTools
             var match = regex9.Match(words[index]);
             if (match.Success)
             {
-              deducedDisc = regex9.Match(volumeLabel).Result("${disc}").ToIntDef(0);
+              deducedDisc = match.Result("${disc}").ToIntDef(0);
               words.RemoveAt(index);
             }
           }
@@ -269,7 +269,7 @@ namespace Alvotor.Utilities.MediaIDServices.DeductionTools
             if (match.Success)
             {
               deducedIsTV = true;
-              deducedDisc = regex10.Match(volumeLabel).Result("${disc}").ToIntDef(0);
+              deducedDisc = match.Result("${disc}").ToIntDef(0);
               words.RemoveAt(index);
             }
           }
@@ -280,7 +280,7 @@ namespace Alvotor.Utilities.MediaIDServices.DeductionTools
             if (match.Success)
             {
               deducedIsTV = true;
-              deducedDisc = regex11.Match(volumeLabel).Result("${disc}").ToIntDef(0);
+              deducedDisc = match.Result("${disc}").ToIntDef(0);
               words.RemoveAt(index);
             }
           }
@@ -292,7 +292,7 @@ namespace Alvotor.Utilities.MediaIDServices.DeductionTools
             if (match.Success)
             {
               deducedIsTV = true;
-              deducedDisc = regex12.Match(volumeLabel).Result("${disc}").ToIntDef(0);
+              deducedDisc = match.Result("${disc}").ToIntDef(0);
               words.RemoveAt(index);
             }
           }
@@ -303,7 +303,7 @@ namespace Alvotor.Utilities.MediaIDServices.DeductionTools
             if (match.Success)
             {
               deducedIsTV = true;
-              deducedDisc = regex13.Match(volumeLabel).Result("${disc}").ToIntDef(0);
+              deducedDisc = match.Result("${disc}").ToIntDef(0);
               words.RemoveAt(index);
             }
           }
@@ -315,7 +315,7 @@ namespace Alvotor.Utilities.MediaIDServices.DeductionTools
             if (match.Success)
             {
               deducedIsTV = true;
-              deducedDisc = regex14.Match(volumeLabel).Result("${disc}").ToIntDef(0);
+              deducedDisc = match.Result("${disc}").ToIntDef(0);
               words.RemoveAt(index);
             }
           }
@@ -326,7 +326,7 @@ namespace Alvotor.Utilities.MediaIDServices.DeductionTools
             if (match.Success)
             {
               deducedIsTV = true;
-              deducedDisc = regex15.Match(volumeLabel).Result("${disc}").ToIntDef(0);
+              deducedDisc = match.Result("${disc}").ToIntDef(0);
               words.RemoveAt(index);
             }
           }
