@@ -117,6 +117,9 @@ namespace DRADEREX.Tests.Utilities
                 // A section or key given twice loads; the last value wins.
                 File.WriteAllText(file.FullName, "[A]\r\nk=1\r\n[A]\r\nk=2\r\n");
                 Assert.Equal("2", new INIFile(new FileInfo(file.FullName)).ReadString("A", "k"));
+                // Spaces around the equals sign belong to neither key nor value.
+                File.WriteAllText(file.FullName, "[A]\r\nk = 3\r\n");
+                Assert.Equal("3", new INIFile(new FileInfo(file.FullName)).ReadString("A", "k"));
             }
             finally { file.Directory.Delete(true); }
         }

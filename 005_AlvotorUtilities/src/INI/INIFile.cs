@@ -356,7 +356,7 @@ namespace Alvotor.Utilities.INI {
                     if (line.Contains("=")) {
                         string[] parts = line.Split("=".ToCharArray(), 2);
                         if (parts.Count() == 2) {
-                            _data[sectionName][parts[0]] = parts[1];
+                            _data[sectionName][parts[0].Trim()] = parts[1].Trim();
                         }
                     }
                 }
