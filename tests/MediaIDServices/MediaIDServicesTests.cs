@@ -58,8 +58,10 @@ namespace DRADEREX.Tests.MediaIDServices
             {
                 var api = new TmdbAPI();
                 TmdbMovie movie = api.GetInfo(348);
-                using (Image png = TmdbTool.FetchArt_AsImage(movie.Images["backdrop/original"], 0, 0))
-                    Assert.Equal(ImageFormat.Png, png.RawFormat);
+                // Three in a row: each hands its connection back (a host allows two).
+                for (int i = 0; i < 3; i++)
+                    using (Image png = TmdbTool.FetchArt_AsImage(movie.Images["backdrop/original"], 5000, 5000))
+                        Assert.Equal(ImageFormat.Png, png.RawFormat);
                 foreach (string key in new[] { "poster/original", "backdrop/original" })
                     using (Image image = Image.FromStream(api.GetJpeg(movie.Images[key])))
                         Assert.Equal(ImageFormat.Jpeg, image.RawFormat);

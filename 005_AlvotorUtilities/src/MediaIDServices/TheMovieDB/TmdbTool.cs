@@ -323,8 +323,12 @@ namespace Alvotor.Utilities.MediaIDServices.TheMovieDB
 			HttpWebResponse response = (HttpWebResponse)request.GetResponse();
 			Stream dlStream = response.GetResponseStream();
 
-			// Load into memory image
-			Image image = Image.FromStream(dlStream);
+			// Load into memory image. An image keeps reading the stream it was made from, so it is
+			// made from a copy in memory, and the response is closed to hand the connection back.
+			var memStream = new MemoryStream();
+			dlStream.CopyTo(memStream);
+			response.Close();
+			Image image = Image.FromStream(memStream);
 			return image;
 		}
 
