@@ -1049,11 +1049,14 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 		private void puTrimEdgesBlack_Click(object sender, RoutedEventArgs e)
 		{
 			this.TrimEdges(System.Windows.Media.Colors.Black);
+			// Handled, so the click does not bubble to Trim Edges, whose handler trims white.
+			e.Handled = true;
 		}
 
 		private void puTrimEdgesWhite_Click(object sender, RoutedEventArgs e)
 		{
 			this.TrimEdges(System.Windows.Media.Colors.White);
+			e.Handled = true;
 		}
 
 		/// <summary>
