@@ -1014,8 +1014,8 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 				{
 					return;
 				}
-				// The file is copied byte for byte, not re-encoded, so PNG or BMP bytes are stored
-				// as they are, and Display decodes NewImage as JPEG.
+				// A JPEG file is copied byte for byte; any other image is re-encoded as JPEG, since
+				// Display decodes NewImage as JPEG.
 				using (System.IO.FileStream fileStream1 = new System.IO.FileStream(fileInfo.FullName, FileMode.Open, FileAccess.Read))
 				{
 					bool lockTaken = false;
@@ -1024,7 +1024,14 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 						Monitor.Enter(locker = this._locker, ref lockTaken);
 						this.Clear = false;
 						this.NewImage = new MemoryStream();
-						fileStream1.CopyTo(this.NewImage);
+						if (fileInfo.Extension.Equals(".jpg", StringComparison.OrdinalIgnoreCase) || fileInfo.Extension.Equals(".jpeg", StringComparison.OrdinalIgnoreCase))
+						{
+							fileStream1.CopyTo(this.NewImage);
+						}
+						else
+						{
+							ImageTool.WriteJpeg(this.NewImage, new System.Drawing.Bitmap(fileStream1), 100L);
+						}
 					}
 					finally
 					{
