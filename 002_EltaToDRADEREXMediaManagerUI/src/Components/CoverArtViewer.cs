@@ -1110,26 +1110,40 @@ namespace EltaTo.DRADEREX.MediaManager.UI.Components
 						return;
 					}
 					System.Drawing.Image image1 = null;
-					// Rewound because the handler's stream may not be at its start.
-					stream.Position = (long)0;
-					if (color.Equals(System.Windows.Media.Colors.Black))
+					try
 					{
-						image1 = ImageTool.TrimBlackEdges(new System.Drawing.Bitmap(stream));
+						// Rewound because the handler's stream may not be at its start.
+						stream.Position = (long)0;
+						if (color.Equals(System.Windows.Media.Colors.Black))
+						{
+							image1 = ImageTool.TrimBlackEdges(new System.Drawing.Bitmap(stream));
+						}
+						if (color.Equals(System.Windows.Media.Colors.White))
+						{
+							image1 = ImageTool.TrimWhiteEdges(new System.Drawing.Bitmap(stream));
+						}
+						if (image1 == null)
+						{
+							return;
+						}
+						this.NewImage = new MemoryStream();
+						ImageTool.WriteJpeg(this.NewImage, image1, 100L);
 					}
-					if (color.Equals(System.Windows.Media.Colors.White))
+					finally
 					{
-						image1 = ImageTool.TrimWhiteEdges(new System.Drawing.Bitmap(stream));
+						// The owned stream is closed even when it fails to decode or trim.
+						if (ownsStream)
+						{
+							stream.Close();
+						}
 					}
-					if (image1 == null)
-					{
-						return;
-					}
-					this.NewImage = new MemoryStream();
-					ImageTool.WriteJpeg(this.NewImage, image1, 100L);
-					if (ownsStream)
-					{
-						stream.Close();
-					}
+				}
+			}
+			catch (Exception exception)
+			{
+				if (!this.IsSilent)
+				{
+					System.Windows.MessageBox.Show(string.Concat("Unable to trim the image.\n(", exception.Message, ")"), "Image Error", MessageBoxButton.OK, MessageBoxImage.Hand);
 				}
 			}
 			finally
