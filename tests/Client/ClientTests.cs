@@ -445,6 +445,7 @@ namespace DRADEREX.Tests.Client
             agent.OnComplete += (s, items, total, cancelled, error, pfs) => { lock (events) events.Add("complete " + cancelled); };
             agent.Start(0, -1, null, null, null, null, Guid.Empty, Guid.Empty, Guid.Empty, AudienceRating.NotRated, new SynchronizationContext(), "", true, 300);
             agent.Cancel();
+            Net.WaitFor(() => { lock (events) return events.Count > 0; }, 15000);
             Thread.Sleep(1000);
             lock (events) Assert.Equal(new[] { "complete True" }, events);
         }
