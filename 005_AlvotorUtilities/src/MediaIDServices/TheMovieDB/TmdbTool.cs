@@ -328,6 +328,7 @@ namespace Alvotor.Utilities.MediaIDServices.TheMovieDB
 			var memStream = new MemoryStream();
 			dlStream.CopyTo(memStream);
 			response.Close();
+			memStream.Position = 0;
 			Image image = Image.FromStream(memStream);
 			return image;
 		}
